@@ -1,0 +1,85 @@
+using System;
+using System.Drawing;
+using MiraTo.D2Model.Drawing;
+namespace MiraTo.D3Viewer.Core.D2Model
+{
+    [Obsolete]
+    public partial class D2Comment : ID2Model
+    {
+        private D2Text m_text;
+        private D3ViewerData m_data;
+        public virtual bool Enabled
+        {
+            get
+            {
+                return this.m_text.Enabled;
+            }
+            set
+            {
+                this.m_text.Enabled = value;
+            }
+        }
+        public Point Location
+        {
+            get
+            {
+                return this.m_text.Location;
+            }
+            set
+            {
+                this.m_text.Location = value;
+            }
+        }
+        public Size Size
+        {
+            get
+            {
+                this.m_text.Text = this.GetString();
+                return this.m_text.Size;
+            }
+        }
+        public float FontSize
+        {
+            get
+            {
+                return this.m_text.Font.Size;
+            }
+            set
+            {
+                Font font = new Font(this.m_text.Font.FontFamily, value, this.m_text.Font.Style);
+                this.m_text.Font = font;
+            }
+        }
+        public Color Color
+        {
+            get
+            {
+                return this.m_text.Color;
+            }
+            set
+            {
+                this.m_text.Color = value;
+            }
+        }
+        public Color BackColor
+        {
+            get
+            {
+                return this.m_text.BackColor;
+            }
+            set
+            {
+                this.m_text.BackColor = value;
+            }
+        }
+        public virtual void Draw(Graphics g, Rectangle clipRect)
+        {
+            float num = g.Transform.Elements[0];
+            float num2 = g.Transform.Elements[3];
+            g.ScaleTransform((float)(1.0 / (double)num), (float)(1.0 / (double)num2));
+            this.m_text.Text = this.GetString();
+            this.m_text.Draw(g, clipRect);
+            g.ScaleTransform(num, num2);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace MiraTo.D3Viewer.Core
+{
+    public interface IRawFilePersister
+    {
+        string IniFilePath
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace MiraTo.D3Viewer.Core
+{
+    public enum RenderingTextureType
+    {
+        MixShading = 1,
+        D3 = 0
+    }
+}

@@ -1,0 +1,8 @@
+namespace MiraTo.D3Viewer.Core
+{
+    public enum SmoothingMethods
+    {
+        WeightedMovingAverage = 1,
+        ExponentialMovingAverage = 0
+    }
+}

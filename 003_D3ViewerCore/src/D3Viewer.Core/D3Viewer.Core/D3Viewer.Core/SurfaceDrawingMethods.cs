@@ -1,0 +1,8 @@
+namespace MiraTo.D3Viewer.Core
+{
+    public enum SurfaceDrawingMethods
+    {
+        Texture = 1,
+        VertexColor = 0
+    }
+}

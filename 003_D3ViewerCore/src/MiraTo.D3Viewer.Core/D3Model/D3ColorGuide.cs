@@ -1,0 +1,172 @@
+using System;
+using System.Drawing;
+using MiraTo.D2Model.Roi;
+
+namespace MiraTo.D3Viewer.Core.D3Model {
+    public class D3ColorGuide : D3ModelBase {
+        private const uint GL_LINES = 0x0001;
+        private const uint GL_QUADS = 0x0007;
+
+        private D3ViewerData m_data;
+        private IRenderer m_renderer;
+        /// <summary>
+        /// 色帯的左边距
+        /// </summary>
+        private int m_left;
+        /// <summary>
+        /// 色帯的上边距
+        /// </summary>
+        private int m_top;
+        /// <summary>
+        /// 色帯宽度
+        /// </summary>
+        private int m_width;
+        /// <summary>
+        /// 色帯高度
+        /// </summary>
+        private int m_height;
+
+        public D3ColorGuide(D3ViewerData data, IRenderer renderer) {
+            m_data      = data;
+            m_renderer  = renderer;
+
+            m_left              = 0;
+            m_top               = 0;
+            m_width             = data.ModelData.ImageWidth;
+            m_height            = m_data.ModelData.ImageHeight;
+        }
+
+        public int Left {
+            get { return m_left; }
+            set { m_left = value; }
+        }
+
+        public int Top {
+            get { return m_top; }
+            set { m_top = value; }
+        }
+        
+        public int Right {
+            get { return m_width + m_left; }
+        }
+
+        public int Bottom {
+            get { return m_height + m_top; }
+        }
+        
+        /// <summary>
+        /// 色带总宽度
+        /// </summary>
+        public int Width {
+            get { return m_width; }
+            set { m_width = value; }
+        }
+
+        /// <summary>
+        /// 色带高度
+        /// </summary>
+        public int Height {
+            get { return m_height; }
+            set { m_height = value; }
+        }
+
+        /// <summary>
+        /// 获取色带的位置
+        /// </summary>
+        public Point Location {
+            get { return new Point(m_left, m_top); }
+            set { m_left = value.X; m_top = value.Y; }
+        }
+
+        /// <summary>
+        /// 获取色带的大小
+        /// </summary>
+        public Size Size {
+            get { return new Size(m_width, m_height); }
+            set { m_width = value.Width; m_height = value.Height; }
+        }
+
+        /// <summary>
+        /// 画一个填充的矩形.
+        /// </summary>
+        /// <param name="color">要填充的颜色</param>
+        /// <param name="x">矩形的左上角图像x坐标</param>
+        /// <param name="y">矩形的左上角图像y坐标</param>
+        /// <param name="width">矩形高度的宽度</param>
+        /// <param name="height">矩形高度</param>
+        private void FillRectangle(Color color, int x, int y, int width, int height) {
+            m_renderer.SetMaterialColor(color);
+
+            //左上
+            Point p1        = new Point(x, y);
+            Point3D point3D = GetD3Point(p1);
+            
+            //右上
+            Point p2        = new Point(width + x, y);
+            Point3D point3D2= GetD3Point(p2);
+            
+            //右下
+            int bottom      = height + y;
+            Point p3        = new Point(width + x, bottom);
+            Point3D point3D3= GetD3Point(p3);
+            
+            //左下
+            Point p4        = new Point(x, bottom);
+            Point3D point3D4= GetD3Point(p4);
+            
+
+            Module1.glBegin(GL_QUADS);
+                Module1.glVertex3d(point3D.X, point3D.Y, point3D.Z);
+                Module1.glVertex3d(point3D2.X, point3D2.Y, point3D2.Z);
+                Module1.glVertex3d(point3D3.X, point3D3.Y, point3D3.Z);
+                Module1.glVertex3d(point3D4.X, point3D4.Y, point3D4.Z);
+            Module1.glEnd();
+        }
+
+        /// <summary>
+        /// 用指定的颜色画线
+        /// </summary>
+        /// <param name="x1">线段起始点的x坐标</param>
+        /// <param name="y1">线段起始点的y坐标</param>
+        /// <param name="x2">线段结束点的x坐标</param>
+        /// <param name="y2">线段结束点的y坐标</param>
+        private void DrawLine(Color color, int x1, int y1, int x2, int y2) {
+            m_renderer.SetMaterialColor(color);
+
+            //左上
+            Point p1 = new Point(x1, y1);
+            Point3D point3D1 = GetD3Point(p1);
+
+            //右下
+            Point p2 = new Point(x2, y2);
+            Point3D point3D2 = GetD3Point(p2);
+
+            Module1.glBegin(GL_LINES);
+            Module1.glVertex3d(point3D1.X, point3D1.Y, point3D1.Z);
+            Module1.glVertex3d(point3D2.X, point3D2.Y, point3D2.Z);
+            Module1.glEnd();
+        }
+
+
+        /// <summary>
+        /// Draws the text string in the specified color.
+        /// </summary>
+        /// <param name="text"> string to be drawn</param>
+        /// <param name="color">要填充的颜色</param>
+        /// <param name="x">x label text drawn starts from x pixel.</param>
+        /// <param name="y">x label text drawn starts from y pixel.</param>
+        private void DrawString(String text, Color color, int x, int y) {
+            m_renderer.SetMaterialColor(color);
+
+            //要写的第一个字符的坐标
+            Point p = new Point(x, y);
+            Point3D point3D = GetD3Point(p);
+
+            Module1.glRasterPos3d(point3D.X, point3D.Y, point3D.Z);
+            for (int i = 0; i < text.Length; i++) {
+                Module1.glCallList(text[i]);
+            }
+        }
+
+    }
+}

@@ -1,0 +1,628 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+
+using MiraTo.D2Model.Roi;
+using MiraTo.Library.OpenGL;
+using MiraTo.D3Viewer.Core.Utility;
+
+namespace MiraTo.D3Viewer.Core
+{
+	internal unsafe partial class D3ViewOpenGL : IRenderer
+	{
+		private D3ViewerData m_data;
+		private ITexture m_currentTexture;
+		private TextureOpenGL m_texture;
+		private Dib m_surfaceDib;
+		private Dib m_blendDib;
+		private MixShadingTexture m_mixShadingTexture;
+		private HDC__* m_hDC;
+		private uint m_flags;
+		private HGLRC__* m_hglRenderingContext;
+		private System.Drawing.Size m_size;
+		private int m_textureWidth;
+		private int m_textureHeight;
+		private D3ModelManager m_models;
+		private D3ModelManager m_frontModels;
+		private D3ModelManager m_backModels;
+		private ShapeVertices m_vertices;
+		private int m_maxHeight;
+		private double[] m_xTable;
+		private double[] m_yTable;
+		private double[] m_zTable;
+		private double m_ratioX;
+		private double m_ratioY;
+		private double m_ratioZ;
+		private ModelView m_currentModelView;
+		private ITexturePlugin m_texturePlugin;
+
+		public D3ViewOpenGL(D3ViewerData data, HDC__* hDC, uint flags)
+		{
+			this.m_data = data;
+			this.m_hDC = hDC;
+			this.m_flags = flags;
+			this.m_hglRenderingContext = (HGLRC__*)0;
+			this.m_models = new D3ModelManager();
+			this.m_frontModels = new D3ModelManager();
+			this.m_backModels = new D3ModelManager();
+			this.SetupRatio();
+			this.m_xTable = new double[this.m_data.ModelData.ImageWidth];
+			this.m_yTable = new double[this.m_data.ModelData.ImageHeight];
+			this.m_zTable = new double[65536];
+			this.CreateLookupTables();
+			this.m_data.Change += new System.EventHandler(this.Data_Change);
+			this.m_data.ModelData.Change += new MiraTo.D3Viewer.Core.D3ViewerModelDataChangedEventHandler(this.ModelData_Change);
+			this.m_data.ApplicationData.Change += new MiraTo.D3Viewer.Core.D3ViewerApplicationDataChangedEventHandler(this.ApplicationData_Change);
+		}
+		public virtual void Dispose()
+		{
+			OpenGLAPI.wglMakeCurrent(this.m_hDC, this.m_hglRenderingContext);
+			this.m_models.Clear();
+			if (this.m_texture != null) {
+				this.m_texture.Dispose(); this.m_texture = null;
+			}
+			if (this.m_mixShadingTexture != null) {
+				this.m_mixShadingTexture.Dispose(); this.m_mixShadingTexture = null;
+			}
+			if (this.m_surfaceDib != null) {
+				this.m_surfaceDib.Dispose(); this.m_surfaceDib = null;
+			}
+			if (this.m_blendDib != null) {
+				this.m_blendDib.Dispose(); this.m_blendDib = null;
+			}
+			this.m_currentTexture = null;
+			OpenGLAPI.wglMakeCurrent(null, (HGLRC__*)0);
+			OpenGLAPI.wglDeleteContext(this.m_hglRenderingContext);
+			this.m_hglRenderingContext = (HGLRC__*)0;
+		}
+		
+		public virtual ModelView CurrentModelView { get { return this.m_currentModelView; } }
+		public virtual ID3ModelManager FrontModels { get { return this.m_frontModels; } }
+		public virtual ID3ModelManager BackModels { get { return this.m_backModels; } }
+		public virtual System.Drawing.Size Size { get { return this.m_size; } }
+		public ShapeVertices Vertices { get { return this.m_vertices; } }
+		internal IntPtr HandleDC { get { return new IntPtr(this.m_hDC); } }
+		internal uint Flags { get { return this.m_flags; } }
+
+		public void Reset(System.Drawing.Size size, HDC__* hDC, uint flags)
+		{
+			if (this.m_hglRenderingContext != null) {
+				this.Dispose();
+			}
+			this.m_hDC = hDC;
+			this.m_flags = flags;
+			this.SetupRatio();
+			this.m_xTable = new double[this.m_data.ModelData.ImageWidth];
+			this.m_yTable = new double[this.m_data.ModelData.ImageHeight];
+			this.m_zTable = new double[65536];
+			this.CreateLookupTables();
+			this.Setup(size);
+			this.MakeSurfaceDib();
+			this.SetupTexture();
+		}
+		public void Reset(System.Drawing.Size size, HDC__* hDC)
+		{
+			this.Reset(size, hDC, this.m_flags);
+		}
+		
+		public virtual void SetSize(System.Drawing.Size size)
+		{
+			this.m_size = size;
+		}
+		
+		public virtual void SwapBuffers()
+		{
+			OpenGLAPI.SwapBuffers(this.m_hDC);
+		}
+		
+		public virtual void SetVertex(Point3D point)
+		{
+			OpenGLAPI.glVertex3d(point.X, point.Y, point.Z);
+		}
+		public void SetVertex(double x, double y, double z, double offsetZ)
+		{
+			OpenGLAPI.glVertex3d(this.m_ratioX * x, this.m_ratioY * y, this.m_ratioZ * z + offsetZ);
+		}
+		public void SetVertex(double x, double y, double z)
+		{
+			OpenGLAPI.glVertex3d(this.m_ratioX * x, this.m_ratioY * y, (this.m_ratioZ * z + 0));
+		}
+		public void DrawArrow(double x, double y, double z, Axis axis)
+		{
+			x = this.m_ratioX * x;
+			y = this.m_ratioY * y;
+			z = this.m_ratioZ * z;
+			double num, num2, num3, num4, num5, num7;
+			double arrowWidth = D3ViewerConstants.ArrowWidth;
+			num7 = System.Math.Cos(2.0943951023931953) * D3ViewerConstants.ArrowWidth;
+			num2 = System.Math.Sin(2.0943951023931953) * D3ViewerConstants.ArrowWidth;
+			OpenGLAPI.glBegin(4u);
+			try {
+				OpenGLAPI.glColor3d(1, 1, 1);
+				switch (axis) {
+					case Axis.X:
+						OpenGLAPI.glVertex3d(D3ViewerConstants.ArrowLength + x, y, z);
+						double num10 = arrowWidth + y;
+						OpenGLAPI.glVertex3d(x, num10, z);
+						num4 = num2 + z;
+						double num11 = num7 + y;
+						OpenGLAPI.glVertex3d(x, num11, num4);
+						OpenGLAPI.glVertex3d(D3ViewerConstants.ArrowLength + x, y, z);
+						OpenGLAPI.glVertex3d(x, num10, z);
+						num3 = z - num2;
+						OpenGLAPI.glVertex3d(x, num11, num3);
+						OpenGLAPI.glVertex3d(D3ViewerConstants.ArrowLength + x, y, z);
+						OpenGLAPI.glVertex3d(x, num11, num4);
+						OpenGLAPI.glVertex3d(x, num11, num3);
+						break;
+					case Axis.Y:
+						OpenGLAPI.glVertex3d(x, D3ViewerConstants.ArrowLength + y, z);
+						num5 = arrowWidth + x;
+						OpenGLAPI.glVertex3d(num5, y, z);
+						num4 = num2 + z;
+						num = num7 + x;
+						OpenGLAPI.glVertex3d(num, y, num4);
+						OpenGLAPI.glVertex3d(x, D3ViewerConstants.ArrowLength + y, z);
+						OpenGLAPI.glVertex3d(num5, y, z);
+						num3 = z - num2;
+						OpenGLAPI.glVertex3d(num, y, num3);
+						OpenGLAPI.glVertex3d(x, D3ViewerConstants.ArrowLength + y, z);
+						OpenGLAPI.glVertex3d(num, y, num4);
+						OpenGLAPI.glVertex3d(num, y, num3);
+						break;
+					case Axis.Z:
+						OpenGLAPI.glVertex3d(x, y, D3ViewerConstants.ArrowLength + z);
+						num5 = arrowWidth + x;
+						OpenGLAPI.glVertex3d(num5, y, z);
+						double num8 = num2 + y;
+						num = num7 + x;
+						OpenGLAPI.glVertex3d(num, num8, z);
+						OpenGLAPI.glVertex3d(x, y, D3ViewerConstants.ArrowLength + z);
+						OpenGLAPI.glVertex3d(num5, y, z);
+						double num9 = y - num2;
+						OpenGLAPI.glVertex3d(num, num9, z);
+						OpenGLAPI.glVertex3d(x, y, D3ViewerConstants.ArrowLength + z);
+						OpenGLAPI.glVertex3d(num, num8, z);
+						OpenGLAPI.glVertex3d(num, num9, z);
+						break;
+				}
+			} finally {
+				OpenGLAPI.glEnd();
+			}
+		}
+		public void DrawString(double x, double y, double z, double offsetZ, string text)
+		{
+			OpenGLAPI.glRasterPos3d(this.m_ratioX * x, this.m_ratioY * y, this.m_ratioZ * z + offsetZ);
+			int num = 0;
+			if (num < text.Length) {
+				do {
+					OpenGLAPI.glCallList((uint)text[num]);
+					num++;
+				} while (num < text.Length);
+			}
+		}
+		public void DrawString(double x, double y, double z, string text)
+		{
+			OpenGLAPI.glRasterPos3d(this.m_ratioX * x, this.m_ratioY * y, this.m_ratioZ * z);
+			int num = 0;
+			if (num < text.Length) {
+				do {
+					OpenGLAPI.glCallList((uint)text[num]);
+					num++;
+				} while (num < text.Length);
+			}
+		}
+		
+		public virtual void SetMaterialColor(System.Drawing.Color color)
+		{
+			OpenGLAPI.glColor3ub((byte)color.R, (byte)color.G, (byte)color.B);
+		}
+		
+		public virtual void SelectTexture(RenderingTextureType type)
+		{
+			ITexture iTexture = this.m_currentTexture;
+			switch (type) {
+				case RenderingTextureType.Surface:
+					this.m_currentTexture = this.m_texture;
+					break;
+				case RenderingTextureType.MixShading:
+					this.m_currentTexture = this.m_mixShadingTexture;
+					break;
+			}
+			if (this.m_currentTexture != null) {
+				this.m_currentTexture.Activate();
+			}
+			if (this.m_currentTexture != iTexture) {
+				if (iTexture != null) {
+					iTexture.SetPlugin(null);
+				}
+				this.m_currentTexture.SetPlugin(this.m_texturePlugin);
+			}
+		}
+		
+		public virtual void SetTexturePoint(System.Drawing.Point point)
+		{
+			ITexture currentTexture = this.m_currentTexture;
+			if (currentTexture != null) {
+				currentTexture.SetPoint(point);
+			}
+		}
+		
+		public virtual System.Drawing.Rectangle GetClippingBounds()
+		{
+			int minX = 0;
+			int maxX = this.m_data.ModelData.ImageWidth - 1;
+			if (this.m_data.ApplicationData.ClippingData.ClipX) {
+				minX = this.m_data.ApplicationData.ClippingData.MinX;
+				maxX = this.m_data.ApplicationData.ClippingData.MaxX;
+			}
+			int minY = 0;
+			int maxY = this.m_data.ModelData.ImageHeight - 1;
+			if (this.m_data.ApplicationData.ClippingData.ClipY) {
+				minY = this.m_data.ApplicationData.ClippingData.MinY;
+				maxY = this.m_data.ApplicationData.ClippingData.MaxY;
+			}
+			return new System.Drawing.Rectangle(minX, minY, maxX - minX + 1, maxY - minY + 1);
+		}
+		
+		public virtual Point3D ModelToD3(Point3 model)
+		{
+			int x = model.X;
+			x = System.Math.Max(x, 0);
+			x = System.Math.Min(x, this.m_data.ModelData.ImageWidth - 1);
+			int y = model.Y;
+			y = System.Math.Max(y, 0);
+			y = System.Math.Min(y, this.m_data.ModelData.ImageHeight - 1);
+			int z = model.Z;
+			z = System.Math.Max(z, 0);
+			z = System.Math.Min(z, 65535);
+			return new Point3D(this.m_xTable[x], this.m_yTable[y], this.m_zTable[z]);
+		}
+		
+		public virtual Point3 D3ToModel(Point3D d3)
+		{
+			double x = d3.X;
+			double y = d3.Y;
+			double z = d3.Z;
+			x = x / this.m_ratioX;
+			y = y / this.m_ratioY;
+			z = z / this.m_ratioZ;
+			double imageWidth = (double)this.m_data.ModelData.ImageWidth;
+			double num = x - D3ViewerConstants.ModelXMin;
+			int num2 = (int)(num / (D3ViewerConstants.ModelXMax - D3ViewerConstants.ModelXMin) * imageWidth);
+			double imageHeight = (double)this.m_data.ModelData.ImageHeight;
+			double num3 = y - D3ViewerConstants.ModelYMax;
+			int num4 = (int)(num3 / (D3ViewerConstants.ModelYMin - D3ViewerConstants.ModelYMax) * imageHeight);
+			double num5 = z - D3ViewerConstants.ModelZMin;
+			int num6 = (int)(num5 / (D3ViewerConstants.ModelZMax - D3ViewerConstants.ModelZMin) * 65535);
+			return new Point3(num2, num4, num6);
+		}
+		
+		public void OptimizeAxisRange(double* pX, double* pY, double* pZ)
+		{
+			if (pX != null) {
+				*pX = this.m_ratioX * *pX;
+			}
+			if (pY != null) {
+				*pY = this.m_ratioY * *pY;
+			}
+			if (pZ != null) {
+				*pZ = this.m_ratioZ * *pZ;
+			}
+		}
+		public void UniformAxisRange(double* pX, double* pY, double* pZ)
+		{
+			if (pX != null) {
+				*pX = *pX / this.m_ratioX;
+			}
+			if (pY != null) {
+				*pY = *pY / this.m_ratioY;
+			}
+			if (pZ != null) {
+				*pZ = *pZ / this.m_ratioZ;
+			}
+		}
+		
+		public virtual void SetTexturePlugin(ITexturePlugin plugin)
+		{
+			this.m_texturePlugin = plugin;
+			ITexture currentTexture = this.m_currentTexture;
+			if (currentTexture != null) {
+				currentTexture.SetPlugin(plugin);
+			}
+		}
+		
+		public virtual double GetShapeLength()
+		{
+			Point3D point3D = new Point3D(this.m_ratioX, this.m_ratioY, this.m_data.ApplicationData.D3RatioZ * this.m_ratioZ);
+			return point3D.Length * 2;
+		}
+		private void SetupFont()
+		{
+			this.DisposeFont();
+			this.SetupFont((sbyte)48);
+			for (sbyte b = 48; (int)b <= 57; b = (sbyte)((int)b + 1)) {
+				this.SetupFont(b);
+			}
+			this.SetupFont((sbyte)43);
+			this.SetupFont((sbyte)45);
+			this.SetupFont((sbyte)46);
+			this.SetupFont((sbyte)120);
+			this.SetupFont((sbyte)121);
+			this.SetupFont((sbyte)122);
+			string calibrationUnit = this.m_data.ModelData.CalibrationUnit;
+			if (calibrationUnit != null) {
+				int length = calibrationUnit.Length;
+				int num = 0;
+				if (num < length) {
+					do {
+						char c = calibrationUnit[num];
+						this.SetupFont(c);
+						num++;
+					} while (num < length);
+				}
+			}
+			string gCalibrationUnit = this.m_data.ModelData.GCalibrationUnit;
+			if (gCalibrationUnit != null) {
+				int length2 = gCalibrationUnit.Length;
+				int num2 = 0;
+				if (num2 < length2) {
+					do {
+						char c2 = gCalibrationUnit[num2];
+						this.SetupFont(c2);
+						num2++;
+					} while (num2 < length2);
+				}
+			}
+		}
+		private void SetupFont(string str)
+		{
+			if (str != null) {
+				int length = str.Length;
+				int num = 0;
+				if (0 < length) {
+					do {
+						char ch = str[num];
+						this.SetupFont(ch);
+						num++;
+					} while (num < length);
+				}
+			}
+		}
+		private void SetupFont([MarshalAs(UnmanagedType.U2)] char ch)
+		{
+			HFONT__* hFONT__ = (HFONT__*)0;
+			if (this.m_data.ApplicationData.Font != null) {
+				IntPtr handle = this.m_data.ApplicationData.Font.ToHfont();
+				hFONT__ = (HFONT__*)handle.ToInt32();
+				hFONT__ = (HFONT__*)OpenGLAPI.SelectObject(this.m_hDC, hFONT__);
+			}
+			byte[] bytes = Encoding.Unicode.GetBytes(new string(new char[]
+			{
+				ch
+			}));
+			uint num = (uint)(bytes[1] * 256 + (int)bytes[0]);
+			OpenGLAPI.wglUseFontBitmapsW(this.m_hDC, num, 1u, (uint)ch);
+			if (this.m_data.ApplicationData.Font != null) {
+				OpenGLAPI.SelectObject(this.m_hDC, hFONT__);
+			}
+		}
+		private void SetupFont(sbyte ch)
+		{
+			HFONT__* hFONT__ = (HFONT__*)0;
+			if (this.m_data.ApplicationData.Font != null) {
+				IntPtr handle = this.m_data.ApplicationData.Font.ToHfont();
+				hFONT__ = (HFONT__*)handle.ToInt32();
+				hFONT__ = (HFONT__*)OpenGLAPI.SelectObject(this.m_hDC, hFONT__);
+			}
+			OpenGLAPI.wglUseFontBitmapsA(this.m_hDC, (uint)ch, 1u, (uint)ch);
+			if (this.m_data.ApplicationData.Font != null) {
+				OpenGLAPI.SelectObject(this.m_hDC, hFONT__);
+			}
+		}
+		private void DisposeFont()
+		{
+			for (sbyte b = 48; (int)b <= 57; b = (sbyte)((int)b + 1)) {
+				OpenGLAPI.glDeleteLists((uint)b, 1);
+			}
+			OpenGLAPI.glDeleteLists(46u, 1);
+			OpenGLAPI.glDeleteLists(120u, 1);
+			OpenGLAPI.glDeleteLists(121u, 1);
+			OpenGLAPI.glDeleteLists(122u, 1);
+			string calibrationUnit = this.m_data.ModelData.CalibrationUnit;
+			if (calibrationUnit != null) {
+				int length = calibrationUnit.Length;
+				int num = 0;
+				if (num < length) {
+					do {
+						char c = calibrationUnit[num];
+						this.DisposeFont(c);
+						num++;
+					} while (num < length);
+				}
+			}
+			string gCalibrationUnit = this.m_data.ModelData.GCalibrationUnit;
+			if (gCalibrationUnit != null) {
+				int length2 = gCalibrationUnit.Length;
+				int num2 = 0;
+				if (num2 < length2) {
+					do {
+						char c2 = gCalibrationUnit[num2];
+						this.DisposeFont(c2);
+						num2++;
+					} while (num2 < length2);
+				}
+			}
+		}
+		private void DisposeFont(string str)
+		{
+			if (str != null) {
+				int length = str.Length;
+				int num = 0;
+				if (0 < length) {
+					do {
+						char ch = str[num];
+						this.DisposeFont(ch);
+						num++;
+					} while (num < length);
+				}
+			}
+		}
+		private void DisposeFont([MarshalAs(UnmanagedType.U2)] char ch)
+		{
+			byte[] bytes = Encoding.Unicode.GetBytes(new string(new char[]
+			{
+				ch
+			}));
+			OpenGLAPI.glDeleteLists((uint)(bytes[1] * 256 + (int)bytes[0]), 1);
+		}
+		private void DisposeFont(sbyte ch)
+		{
+			OpenGLAPI.glDeleteLists((uint)ch, 1);
+		}
+		private void CreateLookupTables()
+		{
+			for (int i = 0; i < this.m_data.ModelData.ImageWidth; i++) {
+				double num = (double)i / (double)this.m_data.ModelData.ImageWidth;
+				double num2 = (D3ViewerConstants.ModelXMax - D3ViewerConstants.ModelXMin) * num;
+				double num3 = D3ViewerConstants.ModelXMin + num2;
+				this.m_xTable[i] = this.m_ratioX * num3;
+			}
+			for (int j = 0; j < this.m_data.ModelData.ImageHeight; j++) {
+				double num4 = (double)j / (double)this.m_data.ModelData.ImageHeight;
+				double num5 = (D3ViewerConstants.ModelYMin - D3ViewerConstants.ModelYMax) * num4;
+				double num6 = D3ViewerConstants.ModelYMax + num5;
+				this.m_yTable[j] = this.m_ratioY * num6;
+			}
+			for (int k = 0; k <= 65535; k++) {
+				double num7 = (D3ViewerConstants.ModelZMax - D3ViewerConstants.ModelZMin) * ((double)k / 65535);
+				double num8 = D3ViewerConstants.ModelZMin + num7;
+				this.m_zTable[k] = this.m_ratioZ * num8;
+			}
+		}
+		
+		private void SetupRatio()
+		{
+			double num = System.Math.Max(0, this.m_data.ModelData.XSizeNM);
+			num = System.Math.Max(num, this.m_data.ModelData.YSizeNM);
+			num = System.Math.Max(num, this.m_data.ClippedZSizeNM);
+			this.m_ratioX = this.m_data.ModelData.XSizeNM / num;
+			this.m_ratioY = this.m_data.ModelData.YSizeNM / num;
+			this.m_ratioZ = this.m_data.ClippedZSizeNM / num;
+		}
+		
+		private void Data_Change(object sender, EventArgs e)
+		{
+			this.SetupRatio();
+			this.CreateLookupTables();
+			this.Setup(this.m_size);
+			this.MakeSurfaceDib();
+			this.SetupTexture();
+		}
+		private void ModelData_Change(object sender, D3ViewerModelDataChangedEventArgs e)
+		{
+			if (this.m_hglRenderingContext != null) {
+				switch (e.ChangedData) {
+					case D3ViewerModelChangedData.TextureChanged:
+					case D3ViewerModelChangedData.TextureWidth:
+					case D3ViewerModelChangedData.TextureHeight:
+					case D3ViewerModelChangedData.TextureWidthHeight:
+					case D3ViewerModelChangedData.SurfaceDibChanged:
+					case D3ViewerModelChangedData.BlendDibChanged:
+						this.SetupRatio();
+						this.CreateLookupTables();
+						this.Setup(this.m_size);
+						this.MakeSurfaceDib();
+						this.SetupTexture();
+						break;
+					case D3ViewerModelChangedData.MixShadingDibChanged:
+					case D3ViewerModelChangedData.MixShadingTextureChanged:
+						this.SetupTexture();
+						break;
+					default:
+						this.SetupRatio();
+						this.CreateLookupTables();
+						this.Setup(this.m_size);
+						this.MakeSurfaceDib();
+						this.SetupTexture();
+						break;
+				}
+			}
+		}
+		private void ApplicationData_Change(object sender, D3ViewerApplicationDataChangedEventArgs e)
+		{
+			if (this.m_hglRenderingContext != null) {
+				switch (e.ChangedData) {
+					case D3ViewerApplicationChangedData.Update:
+					case D3ViewerApplicationChangedData.ClippingData:
+						this.SetupRatio();
+						this.CreateLookupTables();
+						this.Setup(this.m_size);
+						this.MakeSurfaceDib();
+						this.SetupTexture();
+						break;
+					case D3ViewerApplicationChangedData.SliceZPos:
+					case D3ViewerApplicationChangedData.D3DispScaleZ:
+					case D3ViewerApplicationChangedData.D3DispZLock:
+					case D3ViewerApplicationChangedData.D3DispAxes:
+					case D3ViewerApplicationChangedData.D3DispArrow:
+					case D3ViewerApplicationChangedData.D3DispScaleLine:
+					case D3ViewerApplicationChangedData.D3AxesHideText:
+						break;
+					case D3ViewerApplicationChangedData.AxesNumberAutoMove:
+					case D3ViewerApplicationChangedData.D3RatioZ:
+					case D3ViewerApplicationChangedData.DivideCount:
+					case D3ViewerApplicationChangedData.InvertZ:
+					case D3ViewerApplicationChangedData.EnablePerspective:
+					case D3ViewerApplicationChangedData.WireframeData:
+					case D3ViewerApplicationChangedData.Font:
+						this.Setup(this.m_size);
+						break;
+					case D3ViewerApplicationChangedData.Smoothing:
+					case D3ViewerApplicationChangedData.SmoothingMethod:
+					case D3ViewerApplicationChangedData.SmoothingPoint:
+					case D3ViewerApplicationChangedData.D3DispMode:
+					case D3ViewerApplicationChangedData.PseudoColor:
+					case D3ViewerApplicationChangedData.PseudoPalette:
+					case D3ViewerApplicationChangedData.SurfaceDrawingMethod:
+						this.Setup(this.m_size);
+						this.MakeSurfaceDib();
+						this.SetupTexture();
+						break;
+					case D3ViewerApplicationChangedData.LightData:
+						if (this.m_data.ApplicationData.MixShadingData.Enabled) {
+							this.Setup(this.m_size);
+							this.SetupTexture();
+						}
+						break;
+					case D3ViewerApplicationChangedData.MixShadingData:
+					case D3ViewerApplicationChangedData.TextureSurfaceBlendRatio:
+						this.Setup(this.m_size);
+						this.SetupTexture();
+						break;
+					case D3ViewerApplicationChangedData.BrightnessClippingData:
+					case D3ViewerApplicationChangedData.ExpandHeightRange:
+						this.SetupRatio();
+						this.CreateLookupTables();
+						this.Setup(this.m_size);
+						this.SetupTexture();
+						break;
+				}
+			}
+		}
+		private void MakeBlendDib()
+		{
+			System.Drawing.Size size = this.m_texture.DibTexture.Size;
+			Dib dib = D3Utility.Resize(this.m_data.ModelData.DibTexture, size);
+			try {
+				D3Utility.Blend(this.m_surfaceDib, dib, this.m_blendDib, this.m_data.ApplicationData.TextureSurfaceBlendRatio);
+			} finally {
+				dib.Dispose();
+			}
+		}
+		public void SuppressFinalization()
+		{
+			GC.SuppressFinalize(this);
+		}
+	}
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace MiraTo.D3Viewer.Core
+{
+    /// <summary>
+    /// IO class for HRX file
+    /// </summary>
+    class HrxFilePersister : BaseTdvFilePersister
+    {
+        #region Constructors
+        public HrxFilePersister()
+        {
+        }
+        #endregion
+
+        #region Public methods
+        public override void Save(string strFileName, D3ViewerData data)
+        {
+            throw new NotSupportedException();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,200 @@
+/*
+ * @file FrnFilePersister.cs
+ * @brief D3Viewer 3D image data load&save
+ * @date 2004/06/30 1.0.0 created
+ * @version 1.0.0
+ */
+namespace MiraTo.D3Viewer.Core
+{
+    using System;
+    using System.Drawing;
+    using System.IO;
+
+    /// <summary>
+    /// FrnFile 形式の 3 次元画像データ単独入出力制御クラス
+    /// </summary>
+    internal class FrnFilePersister : IFilePersisterExtend
+    {
+        /// <summary>
+        /// version      Image image version
+        /// </summary>
+        private const int VersionIndex = 5;
+
+        /// <summary>
+        /// version      Image image version
+        /// </summary>
+        private const int VersionSize = 1;
+
+        /// <summary>
+        /// imageType ImageType
+        /// </summary>
+        private const int ImageTypeIndex = 416;
+
+        /// <summary>
+        /// imageType ImageType
+        /// </summary>
+        private const int ImageTypeSize = 2;
+
+        /// <summary>
+        /// width ImageSize
+        /// </summary>
+        private const int WidthIndex = 16;
+
+        /// <summary>
+        /// width ImageSize
+        /// </summary>
+        private const int WidthSize = 5;
+
+        /// <summary>
+        /// height ImageSize
+        /// </summary>
+        private const int HeightIndex = 22;
+
+        /// <summary>
+        /// height ImageSize
+        /// </summary>
+        private const int HeightSize = 5;
+
+        /// <summary>
+        /// calibration  Image MidCalibration
+        /// </summary>
+        private const int CalibrationIndex = 32;
+
+        /// <summary>
+        /// calibration  Image MidCalibration
+        /// </summary>
+        private const int CalibrationSize1 = 21;
+
+        /// <summary>
+        /// gCalibration Image GCalibration
+        /// </summary>
+        private const int GCalibrationIndex1 = 72;
+
+        /// <summary>
+        /// gCalibration Image GCalibration
+        /// </summary>
+        private const int GCalibrationSize1 = 21;
+
+        /// <summary>
+        /// gCalibration Image GCalibration
+        /// </summary>
+        private const int GCalibrationIndex2 = 80;
+
+        /// <summary>
+        /// existMax     Image MaxExists
+        /// </summary>
+        private const int ExistMaxIndex = 460;
+
+        /// <summary>
+        /// existMax     Image MaxExists
+        /// </summary>
+        private const int ExistMaxSize = 5;
+
+        private static int CalibrationUnitIndex1 = 54;
+        private static int CalibrationUnitIndex2 = 41;
+
+        /// <summary>
+        /// calibrationUnit   Image MidCalibration.mUnit
+        /// </summary>
+        private const int CalibrationUnitSize1 = 15;
+
+        private static int GCalibrationUnitIndex1 = 94;
+        private static int GCalibrationUnitIndex2 = 89;
+
+        /// <summary>
+        /// calibrationUnit   Image MidCalibration.mUnit
+        /// </summary>
+        private const int CalibrationUnitSize2 = 21;
+
+        /// <summary>
+        /// 頭から 512 バイトが、DIB のヘッダデータ領域(読み捨て)
+        /// あとは指定されたサイズの DIB のデータが続く
+        /// </summary>
+        private const int ImageIndex = 512;
+
+        private Size m_d2ImageSize;
+
+        public FrnFilePersister()
+        {
+            m_d2ImageSize = new Size(0, 0);
+        }
+
+        #region IFilePersisterExtend メンバ
+
+        /// <summary>
+        /// ２次元画像のサイズ指定（拡張子が ols 以外なら指定すること）
+        /// </summary>
+        public virtual Size D2ImageSize
+        {
+            get { return m_d2ImageSize; }
+            set { m_d2ImageSize = value; }
+        }
+
+        /// <summary>
+        /// 3 次元モデルデータを指定されたファイルへ書き出す
+        /// </summary>
+        /// <param name="strFileName">書き出すファイルの絶対パス</param>
+        /// <param name="data">出力する画像データ</param>
+        public virtual void Save(string strFileName, D3ViewerData data)
+        {
+            throw new NotSupportedException();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Dib（8-bit Gray）を読み込む
+        /// </summary>
+        /// <param name="br">読み込み元</param>
+        /// <param name="width">ファイルの幅</param>
+        /// <param name="height">ファイルの高さ</param>
+        /// <exception cref="System.OutOfMemoryException">所定のバッファを生成できないとき．</exception>
+        private unsafe Dib ReadDib8(BinaryReader br, int width, int height)
+        {
+            // ヘッダデータ 512 byte 捨てる
+            br.BaseStream.Seek(ImageIndex, SeekOrigin.Begin);
+            Dib dib = new Dib(width, height, ImageTypes.Gray8);
+            int diff = -width;
+
+            byte* dst = (byte*)dib.DibBits.ToPointer();
+            for (byte* column = dst + ((height - 1) * width);
+                0 < height; --height, column += diff)
+            {
+                for (int r = 0; r < width; ++r)
+                {
+                    *(column + r) = br.ReadByte();
+                }
+            }
+
+            return dib;
+        }
+
+        /// <summary>
+        /// Dib（16-bit Gray）を読み込む
+        /// </summary>
+        /// <param name="br">読み込み元</param>
+        /// <param name="width">ファイルの幅</param>
+        /// <param name="height">ファイルの高さ</param>
+        /// <exception cref="System.OutOfMemoryException">所定のバッファを生成できないとき．</exception>
+        private unsafe Dib ReadDib16(BinaryReader br, int width, int height)
+        {
+            // ヘッダデータ 512 byte 捨てる
+            br.BaseStream.Seek(ImageIndex, SeekOrigin.Begin);
+            Dib dib = new Dib(width, height, ImageTypes.Gray16);
+            // 1 行下へ移動
+            int diff = -width;
+
+            ushort* dst = (ushort*)dib.DibBits.ToPointer();
+            for (ushort* column = dst + ((height - 1) * width);
+                0 < height; --height, column += diff)
+            {
+                for (int c = 0; c < width; ++c)
+                {
+                    *(column + c) = br.ReadUInt16();
+                }
+            }
+
+            return dib;
+        }
+    }
+}
