@@ -1,6 +1,4 @@
 using System.Drawing;
-using MiraTo.D2Model.Storage;
-using MiraTo.Common;
 using MiraTo.D3Viewer.Core;
 using MiraTo.D2Model.Roi;
 using MiraTo.D2Model;

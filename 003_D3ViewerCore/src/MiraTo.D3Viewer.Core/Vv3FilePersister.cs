@@ -1,7 +1,5 @@
 using System;
 using System.Drawing;
-using MiraTo.D2Model.Storage;
-using MiraTo.Common;
 using MiraTo.D3Viewer.Core;
 using MiraTo.D2Model;
 using MiraTo.D2Model.Roi;

@@ -28,8 +28,8 @@ namespace MiraTo.D2Model.Drawing
 		}
 		public unsafe static ushort* GetPixelUshortPointer(BitmapData data, int x, int y, int iPlaneCount)
 		{
-			ushort* p = (ushort*)data.Scan0;
-			p += data.Stride * y + x * iPlaneCount;
+			ushort* p = (ushort*)((byte*)data.Scan0 + data.Stride * y);
+			p += x * iPlaneCount;
 			return p;
 		}
 	}

@@ -135,16 +135,16 @@ namespace MiraTo.D2Model.Drawing
 				if (x + fRegionWidth >= clipRect.Right)
 				{
 					x = pts[0].X - fRegionWidth - fCursorOffsetX;
-					if (x < 0)
-						x = 0;
+					if (x < clipRect.Left)
+						x = clipRect.Left;
 				}
 				float y = pts[0].Y + fCursorOffsetY;
 				if (y + fRegionHeight >= clipRect.Bottom)
 				{
 					y = pts[0].Y - fRegionHeight;
 				}
-				if (y < 0)
-					y = 0;
+				if (y < clipRect.Top)
+					y = clipRect.Top;
 
 				RectangleF rectBox = new RectangleF( x , y , fRegionWidth , fRegionHeight );
 

@@ -184,7 +184,7 @@ namespace MiraTo.D2Model.Drawing
 				// モニタ内で表示位置を自動的に調整する
 				if (bAdjustInMonitor)
 				{
-					if (rectBox.Left < 0)
+					if (rectBox.Left < clipRect.Left)
 					{
 						float fAdjust = rectBox.Left - clipRect.Left;
 						rectBox.X -= fAdjust;
@@ -194,7 +194,7 @@ namespace MiraTo.D2Model.Drawing
 						float fAdjust = rectBox.Right - clipRect.Right;
 						rectBox.X -= fAdjust;
 					}
-					if (rectBox.Top < 0)
+					if (rectBox.Top < clipRect.Top)
 					{
 						float fAdjust = rectBox.Top - clipRect.Top;
 						rectBox.Y -= fAdjust;

@@ -58,11 +58,9 @@ namespace MiraTo.D2Model.Drawing
 		{
 			set
 			{
+				Bitmap bmpNew = (value != null) ? (Bitmap) value.Clone() : null;
 				DisposeMaskBitmap();
-				if (value != null)
-				{
-					bmpMask = (Bitmap) value.Clone();
-				}
+				bmpMask = bmpNew;
 			}
 			get
 			{

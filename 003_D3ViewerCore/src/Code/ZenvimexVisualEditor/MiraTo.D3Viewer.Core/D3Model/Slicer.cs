@@ -1,4 +1,3 @@
-using MiraTo.D2.Primitives;
 
 namespace MiraTo.D3Viewer.Core.D3Model
 {
