@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using NUnit.Framework;
 
@@ -30,8 +31,8 @@ namespace MiraTo.D3Viewer.Core.Test
             {
                 using (Dib cloned = (Dib)dib.Clone())
                 {
-                    Assert.AreNotEqual(0, dib.DibBits);
-                    Assert.AreNotEqual(0, cloned.DibBits);
+                    Assert.AreNotEqual(IntPtr.Zero, dib.DibBits);
+                    Assert.AreNotEqual(IntPtr.Zero, cloned.DibBits);
                 }
             }
         }
@@ -43,11 +44,11 @@ namespace MiraTo.D3Viewer.Core.Test
             {
                 using (Dib cloned = (Dib)dib.Clone())
                 {
-                    Assert.AreNotEqual(0, dib.DibBits);
-                    Assert.AreNotEqual(0, cloned.DibBits);
+                    Assert.AreNotEqual(IntPtr.Zero, dib.DibBits);
+                    Assert.AreNotEqual(IntPtr.Zero, cloned.DibBits);
                     cloned.Dispose();
-                    Assert.AreNotEqual(0, dib.DibBits);
-                    Assert.AreNotEqual(0, cloned.DibBits);
+                    Assert.AreNotEqual(IntPtr.Zero, dib.DibBits);
+                    Assert.AreEqual(IntPtr.Zero, cloned.DibBits);
                 }
             }
         }

@@ -65,6 +65,7 @@ namespace MiraTo.D3Viewer.Core
             if (m_memoryBlock != null)
             {
                 DibMemoryManager.Free(m_memoryBlock);
+                DibMemoryManager.Reallocated -= new EventHandler(Momory_Reallocated);
                 m_pDibBits = IntPtr.Zero;
                 m_memoryBlock = null;
             }
@@ -179,7 +180,7 @@ namespace MiraTo.D3Viewer.Core
 
         public unsafe void Momory_Reallocated(object sender, EventArgs e)
         {
-            m_pDibBits = new IntPtr(m_memoryBlock.Address.ToPointer());
+            m_pDibBits = (IntPtr)Module1.FindDIBBits((sbyte*)m_memoryBlock.Address.ToPointer());
         }
 
         // RGB画像から生成する
@@ -690,10 +691,10 @@ namespace MiraTo.D3Viewer.Core
                 case ImageTypes.Floating:
                 case ImageTypes.Complex:
                     p = 0;
-                    return *(lpDIBBits + A + p);
+                    return *((byte*)lpDIBBits + A + p);
                 case ImageTypes.RGB16:
                 case ImageTypes.RGB24:
-                    return (int)*((sbyte*)lpDIBBits + A + p);
+                    return (int)*((byte*)lpDIBBits + A + p);
                 case ImageTypes.Gray10:
                 case ImageTypes.Gray12:
                 case ImageTypes.Gray16:

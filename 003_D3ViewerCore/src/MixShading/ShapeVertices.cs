@@ -47,7 +47,7 @@ namespace MiraTo.D3Viewer.Core
             {
                 int left = m_xList[i];
                 int next = i + 1;
-                int right = m_xList[next] - 1;
+                int right = (next == m_xList.Count - 1) ? m_xList[next] : m_xList[next] - 1;
 
                 for (int j = left; j <= right; j++)
                 {
@@ -81,7 +81,7 @@ namespace MiraTo.D3Viewer.Core
             {
                 int top = m_yList[i];
                 int next = i + 1;
-                int bottom = m_yList[next] - 1;
+                int bottom = (next == m_yList.Count - 1) ? m_yList[next] : m_yList[next] - 1;
 
                 for (int j = top; j <= bottom; j++)
                 {

@@ -24,6 +24,20 @@ namespace MiraTo.D3Viewer.Core {
         [DllImport("opengl32.dll")]
         private static extern void glTexCoord2d(double s, double t);
 
+        public unsafe TextureOpenGL(Size size) {
+            uint id = 0;
+            this.m_size = size;
+            this.m_bufferSize = new Size(GetTextureSize(size.Width), GetTextureSize(size.Height));
+            Module1.glGenTextures(1, &id);
+            this.m_id = id;
+            glBindTexture(GL_TEXTURE_2D, id);
+            Module1.glTexParameteri(GL_TEXTURE_2D, 0x2801u, 0x2601);  // MIN_FILTER = LINEAR
+            Module1.glTexParameteri(GL_TEXTURE_2D, 0x2800u, 0x2601);  // MAG_FILTER = LINEAR
+            Module1.glPixelStorei(0x0CF5u, 1);                         // UNPACK_ALIGNMENT
+            Module1.glTexImage2D(GL_TEXTURE_2D, 0, (int)GL_RGB, this.m_bufferSize.Width, this.m_bufferSize.Height, 0, GL_RGB, GL_UNSIGNED_BYTE, null);
+            this.m_dib = new Dib(this.m_bufferSize, ImageTypes.RGB24);
+        }
+
         public virtual void Dispose() {
             this.SetPlugin(null);
             if (this.m_dib != null) {

@@ -38,6 +38,11 @@ partial class MemoryBlock
 		MemoryBlock_Finalizer();
 	}
 
+	private void MemoryBlock_Finalizer()
+	{
+		DibMemoryManager.Free(this);
+	}
+
 
 	/// <summary>
 	///  св-во - адрес выделенного блока
@@ -178,6 +183,8 @@ class DibMemoryManager
 		NativeMethods.VirtualUnlock( address, (UIntPtr)(uint)size );
 		NativeMethods.VirtualFree( address, (UIntPtr)(uint)size, 0x4000u );
 		NativeMethods.VirtualFree( address, UIntPtr.Zero, 0x8000u);
+		address = IntPtr.Zero;
+		size = 0;
 	}
 
 	/// <summary>

@@ -168,5 +168,42 @@ namespace MiraTo.D3Viewer.Core.D3Model {
             }
         }
 
+
+        /// <summary>
+        /// 描画: 画面上の指定位置に高さの色帯と枠、上下端の高さを描く
+        /// </summary>
+        public override void Render() {
+            m_renderer.EnableStrictColorLight(true);
+            Module1.glDisable(0x0DE1u);
+            try {
+                for (int i = 0; i < m_height; i++) {
+                    FillRectangle(m_data.GetColor(1.0 - (double)i / m_height), m_left, m_top + i, m_width, 1);
+                }
+                DrawLine(Color.White, m_left, m_top, Right, m_top);
+                DrawLine(Color.White, Right, m_top, Right, Bottom);
+                DrawLine(Color.White, Right, Bottom, m_left, Bottom);
+                DrawLine(Color.White, m_left, Bottom, m_left, m_top);
+                double top = m_data.ClippedZSizeNM / m_data.ModelData.ZSizeNM * m_data.ModelData.ZSize;
+                DrawString(top.ToString(D3ViewerConstants.ValueFormat), Color.White, Right + 4, m_top + 10);
+                DrawString("0", Color.White, Right + 4, Bottom);
+            } finally {
+                m_renderer.EnableStrictColorLight(false);
+            }
+        }
+
+        /// <summary>
+        /// 画面上の点(ピクセル)に、視点のすぐ前で重なる3D座標を求める
+        /// </summary>
+        private unsafe Point3D GetD3Point(Point point) {
+            double* model = stackalloc double[16];
+            double* projection = stackalloc double[16];
+            int* viewport = stackalloc int[4];
+            Module1.glGetDoublev(0x0BA6u, model);
+            Module1.glGetDoublev(0x0BA7u, projection);
+            Module1.glGetIntegerv(0x0BA2u, viewport);
+            double x, y, z;
+            Module1.gluUnProject(point.X, viewport[3] - point.Y, 0.001, model, projection, viewport, &x, &y, &z);
+            return new Point3D(x, y, z);
+        }
     }
 }

@@ -222,7 +222,7 @@ namespace MiraTo.D3Viewer.Core
 		{
 			ITexture iTexture = this.m_currentTexture;
 			switch (type) {
-				case RenderingTextureType.Surface:
+				case RenderingTextureType.D3:
 					this.m_currentTexture = this.m_texture;
 					break;
 				case RenderingTextureType.MixShading:
@@ -394,7 +394,7 @@ namespace MiraTo.D3Viewer.Core
 			HFONT__* hFONT__ = (HFONT__*)0;
 			if (this.m_data.ApplicationData.Font != null) {
 				IntPtr handle = this.m_data.ApplicationData.Font.ToHfont();
-				hFONT__ = (HFONT__*)handle.ToInt32();
+				hFONT__ = (HFONT__*)handle.ToPointer();
 				hFONT__ = (HFONT__*)OpenGLAPI.SelectObject(this.m_hDC, hFONT__);
 			}
 			byte[] bytes = Encoding.Unicode.GetBytes(new string(new char[]
@@ -412,7 +412,7 @@ namespace MiraTo.D3Viewer.Core
 			HFONT__* hFONT__ = (HFONT__*)0;
 			if (this.m_data.ApplicationData.Font != null) {
 				IntPtr handle = this.m_data.ApplicationData.Font.ToHfont();
-				hFONT__ = (HFONT__*)handle.ToInt32();
+				hFONT__ = (HFONT__*)handle.ToPointer();
 				hFONT__ = (HFONT__*)OpenGLAPI.SelectObject(this.m_hDC, hFONT__);
 			}
 			OpenGLAPI.wglUseFontBitmapsA(this.m_hDC, (uint)ch, 1u, (uint)ch);

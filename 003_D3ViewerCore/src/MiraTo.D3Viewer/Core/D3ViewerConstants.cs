@@ -117,5 +117,7 @@ namespace MiraTo.D3Viewer.Core
 		public const int DefaultDivideCount = 100;
 
 		public static PseudoColors DefaultPseudoColor = PseudoColors.Rainbow;
+
+		public static string ValueFormat = "0.###";
 	}
 }

@@ -181,7 +181,7 @@ namespace MiraTo.D3Viewer.Core
 				int iPtr = (iBits - 1) * iByteLine;
 				for (uint y = (uint)iBits; y > 0; y--, iPtr -= iByteLine)
 				{
-					Marshal.Copy(new IntPtr(dib.DibBits.ToInt32() + iPtr), pBuf, 0, iByteLine);
+					Marshal.Copy(new IntPtr(dib.DibBits.ToInt64() + iPtr), pBuf, 0, iByteLine);
 					bw.Write(pBuf);
 				}
 			}

@@ -338,6 +338,67 @@ namespace MiraTo.D3Viewer.Core
             this.m_applicationData.BeginUpdate();
         }
 
+        public void EndUpdate()
+        {
+            this.m_modelData.EndUpdate();
+            this.m_applicationData.EndUpdateNoEvent();
+            raise_Change(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// 高さクリッピングを適用した高さ方向の実寸(nm)
+        /// </summary>
+        public double ClippedZSizeNM
+        {
+            get
+            {
+                int min, max;
+                unsafe
+                {
+                    GetClippingParams(&min, &max, null);
+                }
+                return this.m_modelData.ZSizeNM * (max - min) / 65535d;
+            }
+        }
+
+        /// <summary>
+        /// 生の高さ(0..65535)をクリッピング範囲で 0..65535 に引き伸ばします。
+        /// </summary>
+        public int RawHeightToClippedHeight(int height)
+        {
+            int min, max;
+            double ratio;
+            unsafe
+            {
+                GetClippingParams(&min, &max, &ratio);
+            }
+            height = Math.Max(min, Math.Min(max, height));
+            return (int)((height - min) * ratio);
+        }
+
+        private D3ViewerData(D3ViewerModelData modelData, D3ViewerApplicationData applicationData, Size d2ImageSize)
+        {
+            this.m_d2ImageSize = d2ImageSize;
+            this.m_modelData = modelData;
+            this.m_applicationData = applicationData;
+            Attach();
+            BeginUpdate();
+        }
+
+        private void Initialize()
+        {
+            this.m_modelData = new D3ViewerModelData();
+            this.m_applicationData = new D3ViewerApplicationData();
+            Attach();
+        }
+
+        private void Attach()
+        {
+            this.m_applicationData.ModelData = this.m_modelData;
+            this.m_modelData.Change += new D3ViewerModelDataChangedEventHandler(ModelData_Changed);
+            this.m_applicationData.Change += new D3ViewerApplicationDataChangedEventHandler(ApplicationData_Changed);
+        }
+
         private Dib CreatePseudoBrightnessDib(Size resolution, [MarshalAs(UnmanagedType.U1)]bool is2D)
         {
             Color[] array = new Color[256];

@@ -14,6 +14,14 @@ namespace MiraTo.D3Viewer.Core
         RealSizePerPixX = 1,
         Comment = 0,
         Update = 12,
-        Offset = 7
+        Offset = 7,
+        TextureChanged = 13,
+        TextureWidth = 14,
+        TextureHeight = 15,
+        TextureWidthHeight = 16,
+        SurfaceDibChanged = 17,
+        BlendDibChanged = 18,
+        MixShadingDibChanged = 19,
+        MixShadingTextureChanged = 20
     }
 }

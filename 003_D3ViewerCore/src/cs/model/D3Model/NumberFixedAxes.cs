@@ -6,6 +6,8 @@
  */
 namespace MiraTo.D3Viewer.Core.D3Model
 {
+    using MiraTo.D2Model.Roi;
+
     /// <summary>
     /// 番号付ごAxesのモデル
     /// </summary>
@@ -29,6 +31,35 @@ namespace MiraTo.D3Viewer.Core.D3Model
         {
             m_openGL = openGL;
             m_data = data;
+        }
+
+        /// <summary>
+        /// 描画: 原点の角から X, Y, Z 軸を引き、目盛りの数値を付ける
+        /// </summary>
+        public override void Render()
+        {
+            if(!m_data.ApplicationData.D3DispAxes)
+            {
+                return;
+            }
+            m_openGL.EnableStrictColorLight(true);
+            Module1.glDisable(0x0DE1u);
+            try
+            {
+                m_openGL.SetMaterialColor(m_data.ApplicationData.ScaleColor);
+                double zTop = D3ViewerConstants.ModelZMax * m_openGL.DisplayRatioZ;
+                Point3D origin = new Point3D(D3ViewerConstants.ModelXMin, D3ViewerConstants.ModelYMin, D3ViewerConstants.ModelZMin * m_openGL.DisplayRatioZ);
+                m_openGL.DrawAxisLine(origin, new Point3D(D3ViewerConstants.ModelXMax, origin.Y, origin.Z),
+                    m_data.ModelData.XSize, D3ViewerConstants.GraduationXDivide, Axis.X);
+                m_openGL.DrawAxisLine(origin, new Point3D(origin.X, D3ViewerConstants.ModelYMax, origin.Z),
+                    m_data.ModelData.YSize, D3ViewerConstants.GraduationYDivide, Axis.Y);
+                m_openGL.DrawAxisLine(origin, new Point3D(origin.X, origin.Y, zTop),
+                    m_data.ClippedZSizeNM / m_data.ModelData.ZSizeNM * m_data.ModelData.ZSize, D3ViewerConstants.GraduationZDivide, Axis.Z);
+            }
+            finally
+            {
+                m_openGL.EnableStrictColorLight(false);
+            }
         }
     }
 }

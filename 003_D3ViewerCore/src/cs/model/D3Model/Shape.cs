@@ -6,7 +6,7 @@
  */
 namespace MiraTo.D3Viewer.Core.D3Model
 {
-    using D2Model.Roi;
+    using MiraTo.D2Model.Roi;
     using System;
     using System.Drawing;
     using Utility;
@@ -551,7 +551,7 @@ namespace MiraTo.D3Viewer.Core.D3Model
                 DisplayMethods.Surface)
             {
                 if(m_data.ApplicationData.SurfaceDrawingMethod ==
-                    SurfaceDrawingMethod.Color)
+                    SurfaceDrawingMethods.VertexColor)
                 {
                     Module1.glEnableClientState(GL_COLOR_ARRAY);
                     Module1.glColorPointer(3, GL_UNSIGNED_BYTE, 0, m_colors);

@@ -309,7 +309,7 @@ namespace MiraTo.D3Viewer.Core
 			set
 			{
 				m_bD3DispAxes = value;
-				FireChange(D3ViewerApplicationChangedData.D3DispScaleLine);
+				FireChange(D3ViewerApplicationChangedData.D3DispAxes);
 			}
 		}
 
@@ -737,7 +737,7 @@ namespace MiraTo.D3Viewer.Core
 			set
 			{
 				m_scaleColor = value;
-				FireChange(D3ViewerApplicationChangedData.GraphRatioZOptionLock);
+				FireChange(D3ViewerApplicationChangedData.ScaleColor);
 			}
 		}
 		/// <summary>

@@ -129,6 +129,7 @@ namespace MiraTo.D3Viewer.Core.D3Model
             }
             finally
             {
+                Module1.glDepthMask(1);
                 Module1.glLineWidth(1f);
                 if(this.m_data.ApplicationData.D3RatioZ != 0.0)
                 {

@@ -123,8 +123,8 @@ namespace MiraTo.D3Viewer.Core
 
         private static unsafe void CopyDibBuffer(IntPtr pDest, IntPtr pSrc, int size)
         {
-            byte* lpSource = (byte*)pSrc.ToInt32();
-            byte* lpDestination = (byte*)pDest.ToInt32();
+            byte* lpSource = (byte*)pSrc.ToPointer();
+            byte* lpDestination = (byte*)pDest.ToPointer();
 
             for (int i = 0; i < size; i++)
                 lpDestination[i] = lpSource[i];

@@ -104,7 +104,7 @@ namespace MiraTo.D3Viewer.Core
                     int dx = e.X - m_oldX;
                     int dy = e.Y - m_oldY;
 
-                    m_control.ModelView.Rotate(D3ViewerConstants.RotateXRatio * dy / control.Width, D3ViewerConstants.RotateYRatio * dx / control.Height);
+                    m_control.ModelView.Rotate(D3ViewerConstants.RotateXRatio * dy / control.Height, D3ViewerConstants.RotateYRatio * dx / control.Width);
                     m_oldX = e.X;
                     m_oldY = e.Y;
                 }
