@@ -22,6 +22,11 @@ namespace MiraTo.D3Viewer.Core {
         }
         #endregion
 
+        /// <summary>VV3 の形式は公開されていないため読み込めない。</summary>
+        public virtual D3ViewerData Load(string strFileName) {
+            throw new UnsupportedFileException(null, strFileName);
+        }
+
         public virtual void Save(string strFileName, D3ViewerData data) {
             throw (new System.NotSupportedException());
 		}

@@ -166,6 +166,9 @@ internal partial class Module1 {
         [DllImport("libtiff.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
         public static extern unsafe tiff* TIFFOpen(sbyte* p0, sbyte* p1);
 
+        [DllImport("libtiff.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
+        public static extern unsafe int TIFFGetField(tiff* p0, uint p1, void* p2);
+
         [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall), MethodImpl(MethodImplOptions.Unmanaged), SuppressUnmanagedCodeSecurity]
         public static extern unsafe uint GetPrivateProfileStringA(sbyte* p0, sbyte* p1, sbyte* p2, sbyte* p3, uint p4, sbyte* p5);
 

@@ -30,6 +30,15 @@ namespace MiraTo.D3Viewer.Core
 			return Encoding.Default.GetString(bytes, 0, length < 0 ? bytes.Length : length);
 		}
 
+		/// <summary>ファイルから TDV003 のデータを読み込む。</summary>
+		protected D3ViewerData LoadFile(string strFileName)
+		{
+			using (BinaryReader br = new BinaryReader(File.OpenRead(strFileName)))
+			{
+				return LoadData(br, strFileName);
+			}
+		}
+
 		/// <summary>ストリームから TDV003 のデータを読み込む。</summary>
 		protected D3ViewerData LoadData(BinaryReader br, string strFileName)
 		{

@@ -122,6 +122,71 @@ namespace MiraTo.D3Viewer.Core
         #region IFilePersisterExtend メンバ
 
         /// <summary>
+        /// 指定されたファイルから 3 次元モデルデータを読み込む
+        /// </summary>
+        /// <remarks>
+        /// ヘッダの各項目は文字列で書かれている。バージョンが 2 以上のファイルは校正値が
+        /// 9 バイトで単位がその直後 (CalibrationUnitIndex2 / GCalibrationUnitIndex2)、
+        /// それ以外は 21 バイトの値の後に単位がある (CalibrationUnitIndex1 / GCalibrationUnitIndex1)。
+        /// </remarks>
+        /// <param name="strFileName">読み込むファイルの絶対パス</param>
+        public virtual D3ViewerData Load(string strFileName)
+        {
+            using (BinaryReader br = new BinaryReader(File.OpenRead(strFileName)))
+            {
+                byte[] header = br.ReadBytes(ImageIndex);
+                if (header.Length != ImageIndex)
+                {
+                    throw new UnsupportedFileException(null, strFileName);
+                }
+                string version = GetText(header, VersionIndex, VersionSize);
+                bool shortValues = string.CompareOrdinal(version, "2") >= 0;
+                int width = GetInt(header, WidthIndex, WidthSize);
+                int height = GetInt(header, HeightIndex, HeightSize);
+                ImageTypes imageType = (ImageTypes)GetInt(header, ImageTypeIndex, ImageTypeSize);
+                if (width <= 0 || height <= 0 || (imageType != ImageTypes.Gray8 && imageType != ImageTypes.Gray16))
+                {
+                    throw new UnsupportedFileException(null, strFileName, version);
+                }
+                double calibration = GetDouble(header, CalibrationIndex, shortValues ? CalibrationUnitIndex2 - CalibrationIndex : CalibrationSize1);
+                string calibrationUnit = GetText(header, shortValues ? CalibrationUnitIndex2 : CalibrationUnitIndex1, CalibrationUnitSize1);
+                int gIndex = shortValues ? GCalibrationIndex2 : GCalibrationIndex1;
+                double gCalibration = GetDouble(header, gIndex, shortValues ? GCalibrationUnitIndex2 - gIndex : GCalibrationSize1);
+                string gCalibrationUnit = GetText(header, shortValues ? GCalibrationUnitIndex2 : GCalibrationUnitIndex1, CalibrationUnitSize2);
+                int existMax = GetInt(header, ExistMaxIndex, ExistMaxSize);
+
+                Dib dib = (imageType == ImageTypes.Gray8) ? ReadDib8(br, width, height) : ReadDib16(br, width, height);
+                int maxValue = Utility.D3Utility.GetMaxValue(imageType);
+                if (0 < existMax && existMax < maxValue)
+                {
+                    // 高さの最大値を型の最大値まで伸ばした分、1 段階あたりの高さは小さくなる
+                    Utility.D3Utility.ExtendDib(dib, existMax);
+                    gCalibration = gCalibration * existMax / maxValue;
+                }
+                if (imageType == ImageTypes.Gray8)
+                {
+                    Dib dib16 = dib.ToGRAY16();
+                    dib.Dispose();
+                    dib = dib16;
+                    gCalibration /= 256;
+                }
+
+                D3ViewerData data = new D3ViewerData(new Size(width, height), null, null, m_d2ImageSize, true);
+                data.ModelData.HeightData.Dispose();
+                data.ModelData.HeightData = new HeightData(dib);
+                data.ModelData.Calibration = calibration;
+                data.ModelData.RealSizePerPixX = calibration;
+                data.ModelData.RealSizePerPixY = calibration;
+                data.ModelData.CalibrationUnit = calibrationUnit;
+                data.ModelData.GCalibration = gCalibration;
+                data.ModelData.GCalibrationUnit = gCalibrationUnit;
+                data.FileName = strFileName;
+                data.EndUpdate();
+                return data;
+            }
+        }
+
+        /// <summary>
         /// ２次元画像のサイズ指定（拡張子が ols 以外なら指定すること）
         /// </summary>
         public virtual Size D2ImageSize
@@ -141,6 +206,25 @@ namespace MiraTo.D3Viewer.Core
         }
 
         #endregion
+
+        // ヘッダの文字列項目 (空白と NUL を除く)
+        private static string GetText(byte[] header, int index, int size)
+        {
+            return System.Text.Encoding.ASCII.GetString(header, index, size).Trim(' ', '\0');
+        }
+
+        private static int GetInt(byte[] header, int index, int size)
+        {
+            int value;
+            return int.TryParse(GetText(header, index, size), out value) ? value : 0;
+        }
+
+        private static double GetDouble(byte[] header, int index, int size)
+        {
+            double value;
+            return double.TryParse(GetText(header, index, size), System.Globalization.NumberStyles.Float,
+                System.Globalization.CultureInfo.InvariantCulture, out value) ? value : 0;
+        }
 
         /// <summary>
         /// Dib（8-bit Gray）を読み込む

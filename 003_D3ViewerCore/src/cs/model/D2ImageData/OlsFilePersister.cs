@@ -19,6 +19,11 @@ namespace MiraTo.D3Viewer.Core
         /// </summary>
         private const uint GHND = 0x0042;
 
+        // TIFF のタグ
+        private const uint TiffTagImageWidth = 256;
+        private const uint TiffTagImageLength = 257;
+        private const uint TiffTagImageDescription = 270;
+
         private Size m_d2ImageSize;
 
         public OlsFilePersister()
@@ -27,6 +32,88 @@ namespace MiraTo.D3Viewer.Core
         }
 
         #region IFilePersisterExtend メンバ
+
+        /// <summary>
+        /// OLS (TIFF) を読み込む: 1 ページ目が高さ、2 ページ目があれば輝度。
+        /// 校正値と撮影条件は ImageDescription の [Acquisition Parameters] から取る。
+        /// </summary>
+        public virtual unsafe D3ViewerData Load(string strFileName)
+        {
+            if (!System.IO.File.Exists(strFileName))
+            {
+                throw new System.IO.FileNotFoundException(null, strFileName);
+            }
+            System.Text.Encoding ansi = System.Text.Encoding.Default;
+            tiff* image;
+            fixed (byte* name = ansi.GetBytes(strFileName + "\0"), mode = ansi.GetBytes("r\0"))
+            {
+                image = Module1.TIFFOpen((sbyte*)name, (sbyte*)mode);
+            }
+            if (image == null)
+            {
+                throw new UnsupportedFileException(null, strFileName);
+            }
+            try
+            {
+                uint width = 0, height = 0;
+                sbyte* text = null;
+                Module1.TIFFGetField(image, TiffTagImageWidth, &width);
+                Module1.TIFFGetField(image, TiffTagImageLength, &height);
+                Module1.TIFFGetField(image, TiffTagImageDescription, &text);
+                OlsImageDescription description = new OlsImageDescription(text != null ? new string(text) : string.Empty);
+                string section = OlsImageDescription.Section_AcquisitionParameters;
+                if (width == 0 || height == 0 || !description.Contains(section, OlsImageDescription.Key_XYConvertValue))
+                {
+                    throw new UnsupportedFileException(null, strFileName);
+                }
+
+                Dib dibHeight = ReadDib(image, (int)width, (int)height);
+                Dib dibBrightness = null;
+                if (Module1.TIFFReadDirectory(image) != 0)
+                {
+                    using (Dib page = ReadDib(image, (int)width, (int)height))
+                    {
+                        dibBrightness = page.ToRGB24();
+                    }
+                }
+
+                OlsFormatDependentData fdd = new OlsFormatDependentData();
+                fdd.HeightExists = description.Contains(section, OlsImageDescription.Key_RealLowerPos);
+                if (description.Contains(section, OlsImageDescription.Key_Magnification))
+                {
+                    fdd.Magnification = description.GetInt(section, OlsImageDescription.Key_Magnification);
+                }
+                if (description.Contains(section, OlsImageDescription.Key_ZoomSize))
+                {
+                    fdd.ZoomSize = description.GetDouble(section, OlsImageDescription.Key_ZoomSize);
+                    fdd.DigitalZoom = fdd.ZoomSize != 1.0;
+                }
+                fdd.ScanMode = description.GetString(section, OlsImageDescription.Key_ScanMode);
+                fdd.Confcal = description.GetString(section, OlsImageDescription.Key_Confcal);
+
+                D3ViewerData data = new D3ViewerData(new Size((int)width, (int)height), null, dibBrightness, new Size((int)width, (int)height), true);
+                data.ModelData.HeightData.Dispose();
+                data.ModelData.HeightData = new HeightData(dibHeight);
+                double xy = description.GetDouble(section, OlsImageDescription.Key_XYConvertValue);
+                data.ModelData.Calibration = xy;
+                data.ModelData.RealSizePerPixX = xy;
+                data.ModelData.RealSizePerPixY = xy;
+                data.ModelData.CalibrationUnit = OlsConstants.CalibrationUnit;
+                data.ModelData.GCalibration = description.Contains(section, OlsImageDescription.Key_ZConvertValue) ?
+                    description.GetDouble(section, OlsImageDescription.Key_ZConvertValue) : 1.0;
+                data.ModelData.GCalibrationUnit = OlsConstants.CalibrationUnit;
+                data.ModelData.Comment = description.Comment;
+                data.ApplicationData.BackgroundColor = OlsConstants.BackgroundColor;
+                data.FormatDependentData = fdd;
+                data.FileName = strFileName;
+                data.EndUpdate();
+                return data;
+            }
+            finally
+            {
+                Module1.TIFFClose(image);
+            }
+        }
 
         /// <summary>
         /// ２次元画像のサイズ指定（拡張子が ols 以外なら指定すること）

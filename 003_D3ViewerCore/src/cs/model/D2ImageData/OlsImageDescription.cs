@@ -134,6 +134,60 @@ namespace MiraTo.D3Viewer.Core
             get { return "Real Lower Pos"; }
         }
 
+        /// <summary>
+        /// TIFF の ImageDescription (INI 形式: [セクション] と キー=値、
+        /// [Description] から [Description End] までは自由記述のコメント) を解析する。
+        /// </summary>
+        public OlsImageDescription(string text)
+        {
+            descriptionTable = new Hashtable();
+            Hashtable section = null;
+            System.Text.StringBuilder builder = null;
+            foreach (string line in text.Split('\n'))
+            {
+                string trimmed = line.Trim(' ', '\t', '\r', '\0');
+                if (builder != null)
+                {
+                    if (trimmed == Section_DescriptionEnd)
+                    {
+                        comment = builder.ToString().TrimEnd();
+                        builder = null;
+                    }
+                    else
+                    {
+                        builder.AppendLine(line.TrimEnd('\r'));
+                    }
+                }
+                else if (trimmed == Section_Description)
+                {
+                    builder = new System.Text.StringBuilder();
+                }
+                else if (trimmed.StartsWith("["))
+                {
+                    section = (Hashtable)descriptionTable[trimmed];
+                    if (section == null)
+                    {
+                        section = new Hashtable();
+                        descriptionTable[trimmed] = section;
+                    }
+                }
+                else if (section != null && trimmed.IndexOf('=') > 0)
+                {
+                    int index = trimmed.IndexOf('=');
+                    section[trimmed.Substring(0, index).Trim()] = trimmed.Substring(index + 1).Trim();
+                }
+            }
+        }
+
+        /// <summary>
+        /// 指定したセクションにキーがあるかどうか
+        /// </summary>
+        public bool Contains(string section, string key)
+        {
+            Hashtable table = (Hashtable)descriptionTable[section];
+            return table != null && table.ContainsKey(key);
+        }
+
         public string Comment
         {
             get { return comment; }

@@ -14,6 +14,11 @@ namespace MiraTo.D3Viewer.Core
         #endregion
 
         #region Public methods
+        public override D3ViewerData Load(string strFileName)
+        {
+            return LoadFile(strFileName);
+        }
+
         public override void Save(string strFileName, D3ViewerData data)
         {
             throw new NotSupportedException();

@@ -21,5 +21,18 @@ namespace MiraTo.D3Viewer.Core
             set { m_d2ImageSize = value; }
         }
         #endregion
+
+        #region Public methods
+        /// <summary>TDR の形式は公開されていないため読み込めない。</summary>
+        public virtual D3ViewerData Load(string strFileName)
+        {
+            throw new UnsupportedFileException(null, strFileName);
+        }
+
+        public virtual void Save(string strFileName, D3ViewerData data)
+        {
+            throw new System.NotSupportedException();
+        }
+        #endregion
     }
 }
