@@ -331,7 +331,7 @@ namespace MiraTo.D3Viewer.Wellatec.Command
 					// ユーザーパレットを作成、ユーザパレットに設定
 					data.ApplicationData.D2PseudoPalette = tmpPalette;
 					data.ApplicationData.D2PseudoColor = PseudoColors.User;
-					data.ApplicationData.D2DispMode = DisplayMethods.PseudoColor;
+					data.ApplicationData.D2DispMode = DisplayMethods.Surface;
 				}
 			}
 		}
@@ -374,7 +374,15 @@ namespace MiraTo.D3Viewer.Wellatec.Command
 			D3ViewerData data = form.D3ViewerControl.D3ViewerData;
 			if (data != null)
 			{
-				data.ApplicationData.D3DispMode = (DisplayMethods)invoker_.Selected;
+				DisplayMethods method = (DisplayMethods)invoker_.Selected;
+				if (data.ApplicationData.IsValidD3DispMode(method))
+				{
+					data.ApplicationData.D3DispMode = method;
+				}
+				else
+				{
+					invoker_.Selected = data.ApplicationData.D3DispMode;
+				}
 			}
 		}
 		#endregion
@@ -542,7 +550,7 @@ namespace MiraTo.D3Viewer.Wellatec.Command
 					// ユーザーパレットを作成、ユーザパレットに設定
 					data.ApplicationData.PseudoPalette = tmpPalette;
 					data.ApplicationData.PseudoColor = PseudoColors.User;
-					form.DispMethodInvoker.Selected = DisplayMethods.PseudoColor;
+					form.DispMethodInvoker.Selected = DisplayMethods.Surface;
 				}
 			}
 		}
@@ -560,7 +568,7 @@ namespace MiraTo.D3Viewer.Wellatec.Command
 		public void Execute(object invoker, Object receiver)
 		{
 			MainForm form = (MainForm)receiver;
-			form.DispMethodInvoker.Selected = DisplayMethods.Raw;
+			form.DispMethodInvoker.Selected = DisplayMethods.Texture;
 			form.ZAxisInvoker.Value = 1;
 			form.ZMag = 1;
 			form.ZOptionInvoker.Checked = false;
