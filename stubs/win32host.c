@@ -164,21 +164,31 @@ static void prepare_pixmap(DC *dc)
 
 /* ================================ user32 ================================ */
 
+/* A window has one DC of its own, as an OpenGL window class (CS_OWNDC) has on
+ * Windows: GetDC hands out the same DC each time and ReleaseDC leaves it valid. */
+typedef struct WindowDC {
+	DC dc;
+	struct WindowDC *next;
+} WindowDC;
+static WindowDC *s_windowDCs;
+
 void *GetDC(void *hwnd)
 {
-	DC *dc = calloc(1, sizeof(DC));
-	dc->window = (Window)(uintptr_t)hwnd;
-	return dc;
+	WindowDC *w;
+	for (w = s_windowDCs; w != NULL; w = w->next) {
+		if (w->dc.window == (Window)(uintptr_t)hwnd) return &w->dc;
+	}
+	w = calloc(1, sizeof(WindowDC));
+	w->dc.window = (Window)(uintptr_t)hwnd;
+	w->next = s_windowDCs;
+	s_windowDCs = w;
+	return &w->dc;
 }
 
 int ReleaseDC(void *hwnd, DC *dc)
 {
-	if (dc == NULL) return 0;
-	if (dc == s_currentDC) s_currentDC = NULL;
-	if (dc->snapshot) delete_bitmap(dc->snapshot);
-	if (dc->visual) XFree(dc->visual);
-	free(dc);
-	return 1;
+	(void)hwnd;
+	return dc != NULL;
 }
 
 /* Mono's TrackBar is drawn by Mono itself and answers no trackbar messages;
@@ -330,9 +340,12 @@ int DeleteObject(void *object)
 
 int DeleteDC(DC *dc)
 {
-	if (dc == NULL) return 0;
+	if (dc == NULL || !dc->memory) return 0;
+	if (dc == s_currentDC) s_currentDC = NULL;
 	release_pixmap(dc);
-	return ReleaseDC(NULL, dc);
+	if (dc->visual) XFree(dc->visual);
+	free(dc);
+	return 1;
 }
 
 unsigned int GetPixel(DC *dc, int x, int y)

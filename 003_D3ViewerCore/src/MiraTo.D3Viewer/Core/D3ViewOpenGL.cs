@@ -74,6 +74,9 @@ namespace MiraTo.D3Viewer.Core
 			OpenGLAPI.wglMakeCurrent(null, (HGLRC__*)0);
 			OpenGLAPI.wglDeleteContext(this.m_hglRenderingContext);
 			this.m_hglRenderingContext = (HGLRC__*)0;
+			if (this.m_openTKContext != null) {
+				this.m_openTKContext.Dispose(); this.m_openTKContext = null;
+			}
 		}
 		
 		public virtual ModelView CurrentModelView { get { return this.m_currentModelView; } }

@@ -74,9 +74,6 @@ namespace MiraTo.D3Viewer.Core
 				}
 				OpenGLAPI.wglMakeCurrent(this.m_hDC, this.m_hglRenderingContext);
 				// OpenTK で描くモデル(D3Sphere など)にも同じコンテキストを使わせる
-				if (this.m_openTKContext != null) {
-					this.m_openTKContext.Dispose();
-				}
 				this.m_openTKContext = new OpenTK.Graphics.GraphicsContext(new OpenTK.ContextHandle(new IntPtr(this.m_hglRenderingContext)),
 					OpenGLAPI.wglGetProcAddress, delegate { return new OpenTK.ContextHandle(OpenGLAPI.wglGetCurrentContext()); });
 			}
