@@ -100,7 +100,7 @@ namespace MiraTo.D3Viewer.Core {
                         m_control.Height = m_startLocation.Y + bottomDelta;
                         break;
                     }
-                    case DragMode.SizeTopRight: {
+                    case DragMode.SizeBottomLeft: {
                         int leftDelta = m_control.Left - m_startLocation.X;
                         int rightDelta = m_control.Width - e.X;
                         int bottomDelta = m_startSize.Height - m_startLocation.Y;
@@ -109,7 +109,7 @@ namespace MiraTo.D3Viewer.Core {
                         m_control.Height = e.Y + bottomDelta;
                         break;
                     }
-                    case DragMode.SizeBottomLeft: {
+                    case DragMode.SizeTopRight: {
                         int widthDelta = m_startSize.Width - m_startLocation.X;
                         int topDelta = m_control.Top - m_startLocation.Y;
                         int bottomDelta = m_control.Height - e.Y;

@@ -26,6 +26,24 @@ namespace MiraTo.D3Viewer.Core
         private Size m_imageSize;
         private Container components;
 
+        public D2ViewerControl() {
+            this.InitializeComponent();
+            this.m_bFit = false;
+            this.m_dMagnification = 1.0;
+            this.m_enmImageLocation = ContentAlignment.MiddleCenter;
+            this.m_d2ModelManager = new D2ModelManager();
+            this.m_pPictureBox = new PictureBox2DControl();
+            this.m_pPictureBox.Owner = this;
+            this.m_pPictureBox.SizeMode = PictureBoxSizeMode.StretchImage;
+            this.m_pPictureBox.MouseDown += new MouseEventHandler(this.PictureBoxMouseDown);
+            this.m_pPictureBox.MouseUp += new MouseEventHandler(this.PictureBoxMouseUp);
+            this.m_pPictureBox.MouseMove += new MouseEventHandler(this.PictureBoxMouseMove);
+            this.m_pPictureBox.MouseWheel += new MouseEventHandler(this.PictureBoxMouseWheel);
+            this.Controls.Add(this.m_pPictureBox);
+            this.m_operationManager = new ControlOperationManager(this);
+            this.m_2DOperationManager = new D2ControlOperationManager(this, this.m_pPictureBox);
+        }
+
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
             this.m_data = null;
             if (disposing && (this.components != null)) {

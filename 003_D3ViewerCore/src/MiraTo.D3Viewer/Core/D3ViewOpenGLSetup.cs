@@ -219,6 +219,58 @@ namespace MiraTo.D3Viewer.Core
 			get { return this.m_data.ApplicationData.InvertZ ? -this.m_data.ApplicationData.D3RatioZ : this.m_data.ApplicationData.D3RatioZ; }
 		}
 
+		/// <summary>
+		/// 文字列を描いた画像 (RGB24)。フォントがなければ既定のフォントで描く
+		/// </summary>
+		internal static Dib MakeTextDib(string text, Font font, Color foreColor, Color backColor)
+		{
+			font = font ?? SystemFonts.DefaultFont;
+			Size size;
+			using (Bitmap measure = new Bitmap(1, 1))
+			using (Graphics g = Graphics.FromImage(measure))
+			{
+				SizeF textSize = g.MeasureString(text ?? string.Empty, font);
+				size = new Size(System.Math.Max(1, (int)textSize.Width), System.Math.Max(1, (int)textSize.Height));
+			}
+			using (Bitmap bitmap = new Bitmap(size.Width, size.Height))
+			{
+				using (Graphics g = Graphics.FromImage(bitmap))
+				using (Brush brush = new SolidBrush(foreColor))
+				{
+					g.Clear(backColor);
+					g.DrawString(text ?? string.Empty, font, brush, 0, 0);
+				}
+				return Dib.FromImage(bitmap);
+			}
+		}
+
+		/// <summary>
+		/// 画面上の位置 (左上、ピクセル) に画像をそのまま描く
+		/// </summary>
+		internal void DrawDib(Point location, Dib dib)
+		{
+			double* model = stackalloc double[16];
+			double* projection = stackalloc double[16];
+			int* viewport = stackalloc int[4];
+			this.GetMatrices(model, projection, viewport);
+			double x, y, z;
+			Module1.gluUnProject(location.X, viewport[3] - location.Y - dib.Height, 0.001, model, projection, viewport, &x, &y, &z);
+			Module1.glRasterPos3d(x, y, z);
+			this.DrawDib(dib);
+		}
+
+		/// <summary>
+		/// 現在のラスター位置に画像を描く (深度は見ない)
+		/// </summary>
+		internal void DrawDib(Dib dib)
+		{
+			Module1.glDisable(GL_DEPTH_TEST);
+			Module1.glDisable(GL_TEXTURE_2D);
+			Module1.glPixelStorei(0x0CF5u, 1);
+			Module1.glDrawPixels(dib.Width, dib.Height, 0x1907u, 0x1401u, dib.DibBits.ToPointer());
+			Module1.glEnable(GL_DEPTH_TEST);
+		}
+
 		private void GetMatrices(double* model, double* projection, int* viewport)
 		{
 			Module1.glGetDoublev(GL_MODELVIEW_MATRIX, model);

@@ -202,7 +202,15 @@ namespace MiraTo.D3Viewer.Core
         /// <summary>
         /// ファイナライズを抑止する
         /// </summary>
-        public void SuppressFinalization()
+        /// <summary>
+        /// 撮影条件を表示用の文字列にする
+        /// </summary>
+        public override string ToString()
+        {
+            return string.Format("x{0} Zoom {1} {2} {3}", m_lMagnification, m_dZoomSize, m_scanMode, m_strConfcal).TrimEnd();
+        }
+
+                public void SuppressFinalization()
         {
             GC.SuppressFinalize(this);
         }

@@ -81,5 +81,16 @@ namespace MiraTo.D3Viewer.Core.D2Model
             this.m_text.Draw(g, clipRect);
             g.ScaleTransform(num, num2);
         }
+
+        public D2Comment(D3ViewerData data)
+        {
+            this.m_data = data;
+            this.m_text = new D2Text();
+        }
+
+        private string GetString()
+        {
+            return this.m_data.ModelData.Comment ?? string.Empty;
+        }
     }
 }

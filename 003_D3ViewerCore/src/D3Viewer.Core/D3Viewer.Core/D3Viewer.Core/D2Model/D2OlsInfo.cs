@@ -72,5 +72,26 @@ namespace MiraTo.D3Viewer.Core.D2Model
                 this.m_text.BackColor = value;
             }
         }
+
+        public D2OlsInfo(D3ViewerData data)
+        {
+            this.m_data = data;
+            this.m_text = new D2Text();
+        }
+
+        public virtual void Draw(Graphics g, Rectangle clipRect)
+        {
+            float num = g.Transform.Elements[0];
+            float num2 = g.Transform.Elements[3];
+            g.ScaleTransform((float)(1.0 / (double)num), (float)(1.0 / (double)num2));
+            this.m_text.Text = this.GetString();
+            this.m_text.Draw(g, clipRect);
+            g.ScaleTransform(num, num2);
+        }
+
+        private string GetString()
+        {
+            return (this.m_data.FormatDependentData is OlsFormatDependentData) ? this.m_data.FormatDependentData.ToString() : string.Empty;
+        }
     }
 }

@@ -97,6 +97,23 @@ namespace MiraTo.D3Viewer.Core
 		private MenuItem m_mniFree;
 		#endregion フィールド
 
+		#region コンストラクタ
+		/// <summary>
+		/// 指定した D2 ビューコントロールで断面プロファイル線を操作します。
+		/// </summary>
+		/// <param name="d2Control">D2ビューコントロール (データを設定したもの)</param>
+		public SectionProfileOperation( D2ViewerControl d2Control )
+		{
+			m_d2Control = d2Control;
+			m_data = d2Control.D3ViewerData;
+			m_profileLine = new D2Line();
+			m_mniVertical = new MenuItem( "Vertical", new EventHandler( mniVertical_Click ) );
+			m_mniHorizontal = new MenuItem( "Horizontal", new EventHandler( mniHerizontal_Click ) );
+			m_mniFree = new MenuItem( "Free", new EventHandler( mniFree_Click ) );
+			m_menu = new ContextMenu( new MenuItem[] { m_mniVertical, m_mniHorizontal, m_mniFree } );
+		}
+		#endregion コンストラクタ
+
 		#region メソッド
 
 		#region 継承されたメソッド
@@ -124,15 +141,15 @@ namespace MiraTo.D3Viewer.Core
 			LineRoi horizontalRoi = m_d2Control.ScreenToModel( horizontalGuideRoi );
 			m_horizontalRoi = horizontalRoi;
 			
-			// フリー線を作成します
-			LineRoi freeGuideRoi = new LineRoi( 0, 0, 
-				m_data.ModelData.ImageWidth, m_data.ModelData.ImageHeight );
-			LineRoi freeRoi = freeGuideRoi;
-			m_freeRoi = freeRoi;
-			
 			// 表示されていたプロファイル線をそのまま表示させます。
 			if( m_data != null )
 			{
+				// フリー線を作成します
+				LineRoi freeGuideRoi = new LineRoi( 0, 0, 
+					m_data.ModelData.ImageWidth, m_data.ModelData.ImageHeight );
+				LineRoi freeRoi = freeGuideRoi;
+				m_freeRoi = freeRoi;
+
 				LineRoi profileRoi = m_data.ApplicationData.SectionProfileRoi;
 				if( profileRoi.IsEmpty == false )
 				{

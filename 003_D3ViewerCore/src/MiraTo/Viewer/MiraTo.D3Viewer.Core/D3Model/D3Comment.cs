@@ -70,5 +70,36 @@ namespace MiraTo.D3Viewer.Core.D3Model
 			get { return m_backColor; }
 			set { m_backColor = value; }
 		}
+
+		/// <summary>
+		/// 指定したデータのコメントを表示するモデルを作成します。
+		/// </summary>
+		public D3Comment(D3ViewerData data, IRenderer renderer)
+		{
+			m_data = data;
+			m_renderer = renderer;
+			m_font = data.ApplicationData.Font ?? SystemFonts.DefaultFont;
+			m_color = Color.Black;
+			m_backColor = Color.White;
+		}
+
+		/// <summary>
+		/// 画面上の位置にコメントを描きます。
+		/// </summary>
+		public override void Render()
+		{
+			using (Dib dib = D3ViewOpenGL.MakeTextDib(GetString(), m_font, m_color, m_backColor))
+			{
+				((D3ViewOpenGL)m_renderer).DrawDib(m_location, dib);
+			}
+		}
+
+		/// <summary>
+		/// 表示する文字列 (コメント)
+		/// </summary>
+		private string GetString()
+		{
+			return m_data.ModelData.Comment ?? string.Empty;
+		}
 	}
 }

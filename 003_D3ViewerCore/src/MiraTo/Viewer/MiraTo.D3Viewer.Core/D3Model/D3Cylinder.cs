@@ -138,7 +138,7 @@ namespace MiraTo.D3Viewer.Core.D3Model
 				MiraTo.D2Model.Roi.Point3D vectorCylinder = new MiraTo.D2Model.Roi.Point3D(m_end.X - m_start.X, m_end.Y - m_start.Y, m_end.Z - m_start.Z);
 				MiraTo.D2Model.Roi.Point3D angle = D3Utility.PositionToAngle(vectorCylinder);
 				AffineMatrix matrixX = AffineMatrix.GetRotateMatrix(Axis.X, angle.X + PI / 2);
-				AffineMatrix matrixZ = AffineMatrix.GetRotateMatrix(Axis.Z, angle.Y);
+				AffineMatrix matrixZ = AffineMatrix.GetRotateMatrix(Axis.Z, PI / 2 - angle.Y);
 				GL.Begin(BeginMode.Quads);
 				try
 				{

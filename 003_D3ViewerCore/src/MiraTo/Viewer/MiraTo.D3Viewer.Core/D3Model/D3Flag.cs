@@ -139,5 +139,74 @@ namespace MiraTo.D3Viewer.Core.D3Model
 			m_update = false;
 			MakeDib();
 		}
+
+		/// <summary>
+		/// 指定したデータの面の上に立てる旗を作成します。
+		/// </summary>
+		public D3Flag(D3ViewerData data, IRenderer renderer)
+		{
+			m_data = data;
+			m_renderer = renderer;
+			m_text = string.Empty;
+			m_font = data.ApplicationData.Font ?? SystemFonts.DefaultFont;
+			m_foreColor = Color.Black;
+			m_backColor = Color.White;
+			m_lineLength = 0.3;
+			MakeDib();
+		}
+
+		/// <summary>
+		/// 面の上の点 (X, Y) から竿を立て、その先に旗 (文字列) を描きます。
+		/// </summary>
+		public override void Render()
+		{
+			D3ViewOpenGL d3View = (D3ViewOpenGL)m_renderer;
+			if (m_x < 0 || m_x >= m_data.ModelData.ImageWidth || m_y < 0 || m_y >= m_data.ModelData.ImageHeight)
+			{
+				return;
+			}
+			Point3D start = d3View.Vertices.GetInterpolatedVertex(m_x, m_y);
+			if (start.IsEmpty)
+			{
+				return;
+			}
+			double ratioZ = d3View.DisplayRatioZ;
+			double top = start.Z * ratioZ + m_lineLength;
+			m_renderer.EnableStrictColorLight(true);
+			GL.Disable(EnableCap.Texture2D);
+			m_renderer.SetMaterialColor(m_foreColor);
+			GL.Begin(BeginMode.Lines);
+			GL.Vertex3(start.X, start.Y, start.Z * ratioZ);
+			GL.Vertex3(start.X, start.Y, top);
+			GL.End();
+			GL.RasterPos3(start.X, start.Y, top);
+			d3View.DrawDib(m_dib);
+			m_renderer.EnableStrictColorLight(false);
+		}
+
+		public override void Dispose()
+		{
+			if (m_dib != null)
+			{
+				m_dib.Dispose();
+				m_dib = null;
+			}
+		}
+
+		/// <summary>
+		/// 旗の画像 (文字列) を作り直します。BeginUpdate から EndUpdate の間は作りません。
+		/// </summary>
+		private void MakeDib()
+		{
+			if (m_update || m_font == null)
+			{
+				return;
+			}
+			if (m_dib != null)
+			{
+				m_dib.Dispose();
+			}
+			m_dib = D3ViewOpenGL.MakeTextDib(m_text, m_font, m_foreColor, m_backColor);
+		}
 	}
 }

@@ -134,5 +134,54 @@ namespace MiraTo.D3Viewer.Core.D3Model
 		}
 
 		#endregion
+
+		#region 描画
+
+		/// <summary>
+		/// 面の上に Roi の線を引きます (点線も可)。
+		/// </summary>
+		public override void Render()
+		{
+			if (m_roi.IsEmpty)
+			{
+				return;
+			}
+			D3ViewOpenGL d3View = (D3ViewOpenGL)m_renderer;
+			m_renderer.EnableStrictColorLight(true);
+			GL.Disable(EnableCap.Texture2D);
+			GL.LineWidth(m_width);
+			if (m_dotted)
+			{
+				GL.Enable(EnableCap.LineStipple);
+				GL.LineStipple(1, 0x0F0F);
+			}
+			GL.PushMatrix();
+			GL.Scale(1.0, 1.0, d3View.DisplayRatioZ);
+			m_renderer.SetMaterialColor(m_color);
+			GL.Begin(BeginMode.Lines);
+			try
+			{
+				double offset = (d3View.DisplayRatioZ != 0) ? LineOffset / d3View.DisplayRatioZ : 0;
+				Point previous = m_roi.Start;
+				for (int i = 1; i <= LineDivideCount; i++)
+				{
+					Point next = new Point(
+						m_roi.Start.X + (m_roi.End.X - m_roi.Start.X) * i / LineDivideCount,
+						m_roi.Start.Y + (m_roi.End.Y - m_roi.Start.Y) * i / LineDivideCount);
+					SetLineVertex(previous, next, offset);
+					previous = next;
+				}
+			}
+			finally
+			{
+				GL.End();
+				GL.PopMatrix();
+				GL.Disable(EnableCap.LineStipple);
+				GL.LineWidth(1f);
+				m_renderer.EnableStrictColorLight(false);
+			}
+		}
+
+		#endregion
 	}
 }

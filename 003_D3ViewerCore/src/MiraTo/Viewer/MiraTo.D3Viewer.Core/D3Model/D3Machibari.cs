@@ -130,6 +130,10 @@ namespace MiraTo.D3Viewer.Core.D3Model
 
 				D3ViewOpenGL d3ViewOpenGL = (D3ViewOpenGL)m_renderer;
 				MiraTo.D2Model.Roi.Point3D start= d3ViewOpenGL.Vertices.GetInterpolatedVertex(m_x, m_y);
+				if (start.IsEmpty)
+				{
+					return;
+				}
 				MiraTo.D2Model.Roi.Point3D end= new MiraTo.D2Model.Roi.Point3D(start.X, start.Y, start.Z + m_lineLength);
 
 				// 陰線消去は法線ベクトルの向きを考える必要がある。

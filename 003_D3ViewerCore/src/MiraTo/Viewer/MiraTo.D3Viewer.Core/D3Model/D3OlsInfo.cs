@@ -70,5 +70,36 @@ namespace MiraTo.D3Viewer.Core.D3Model
 			get { return m_backColor; }
 			set { m_backColor = value; }
 		}
+
+		/// <summary>
+		/// 指定したデータのOLS の撮影条件を表示するモデルを作成します。
+		/// </summary>
+		public D3OlsInfo(D3ViewerData data, IRenderer renderer)
+		{
+			m_data = data;
+			m_renderer = renderer;
+			m_font = data.ApplicationData.Font ?? SystemFonts.DefaultFont;
+			m_color = Color.Black;
+			m_backColor = Color.White;
+		}
+
+		/// <summary>
+		/// 画面上の位置にOLS の撮影条件を描きます。
+		/// </summary>
+		public override void Render()
+		{
+			using (Dib dib = D3ViewOpenGL.MakeTextDib(GetString(), m_font, m_color, m_backColor))
+			{
+				((D3ViewOpenGL)m_renderer).DrawDib(m_location, dib);
+			}
+		}
+
+		/// <summary>
+		/// 表示する文字列 (OLS の撮影条件)
+		/// </summary>
+		private string GetString()
+		{
+			return (m_data.FormatDependentData is OlsFormatDependentData) ? m_data.FormatDependentData.ToString() : string.Empty;
+		}
 	}
 }

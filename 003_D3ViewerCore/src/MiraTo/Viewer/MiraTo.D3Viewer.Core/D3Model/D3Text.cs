@@ -112,5 +112,20 @@ namespace MiraTo.D3Viewer.Core.D3Model
 		}
 
 		#endregion
+
+		#region 描画
+
+		/// <summary>
+		/// 画面上の位置に文字列を描きます。
+		/// </summary>
+		public override void Render()
+		{
+			using (Dib dib = D3ViewOpenGL.MakeTextDib(m_text, m_data.ApplicationData.Font, m_color, m_data.ApplicationData.BackgroundColor))
+			{
+				m_renderer.DrawDib(Location, dib);
+			}
+		}
+
+		#endregion
 	}
 }

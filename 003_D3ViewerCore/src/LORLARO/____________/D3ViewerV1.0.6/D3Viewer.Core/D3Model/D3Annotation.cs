@@ -106,6 +106,31 @@ namespace MiraTo.D3Viewer.Core.D3Model
 			set { m_backColor = value; }
 		}
 		#endregion プロパティ	
+
+		#region コンストラクタ
+		public D3Annotation( D3ViewerData data, IRenderer renderer )
+		{
+			m_data = data;
+			m_renderer = renderer;
+			m_text = string.Empty;
+			m_font = data.ApplicationData.Font ?? SystemFonts.DefaultFont;
+			m_color = Color.Black;
+			m_backColor = Color.White;
+		}
+		#endregion コンストラクタ
+
+		#region 描画
+		/// <summary>
+		/// 画面上の位置に注記を描きます。
+		/// </summary>
+		public override void Render()
+		{
+			using( Dib dib = D3ViewOpenGL.MakeTextDib( m_text, m_font, m_color, m_backColor ) )
+			{
+				((D3ViewOpenGL)m_renderer).DrawDib( m_location, dib );
+			}
+		}
+		#endregion 描画
 	}
 	#endregion D3Annotation
 }
