@@ -245,6 +245,17 @@ namespace MiraTo.D3Viewer.Core
 		}
 
 		/// <summary>
+		/// 画面上の位置 (左上、ピクセル) に文字列を描く
+		/// </summary>
+		internal void DrawText(Point location, string text, Font font, Color foreColor, Color backColor)
+		{
+			using (Dib dib = MakeTextDib(text, font, foreColor, backColor))
+			{
+				this.DrawDib(location, dib);
+			}
+		}
+
+		/// <summary>
 		/// 画面上の位置 (左上、ピクセル) に画像をそのまま描く
 		/// </summary>
 		internal void DrawDib(Point location, Dib dib)

@@ -88,10 +88,7 @@ namespace MiraTo.D3Viewer.Core.D3Model
 		/// </summary>
 		public override void Render()
 		{
-			using (Dib dib = D3ViewOpenGL.MakeTextDib(GetString(), m_font, m_color, m_backColor))
-			{
-				((D3ViewOpenGL)m_renderer).DrawDib(m_location, dib);
-			}
+			((D3ViewOpenGL)m_renderer).DrawText(m_location, GetString(), m_font, m_color, m_backColor);
 		}
 
 		/// <summary>

@@ -120,10 +120,7 @@ namespace MiraTo.D3Viewer.Core.D3Model
 		/// </summary>
 		public override void Render()
 		{
-			using (Dib dib = D3ViewOpenGL.MakeTextDib(m_text, m_data.ApplicationData.Font, m_color, m_data.ApplicationData.BackgroundColor))
-			{
-				m_renderer.DrawDib(Location, dib);
-			}
+			m_renderer.DrawText(Location, m_text, m_data.ApplicationData.Font, m_color, m_data.ApplicationData.BackgroundColor);
 		}
 
 		#endregion

@@ -125,10 +125,7 @@ namespace MiraTo.D3Viewer.Core.D3Model
 		/// </summary>
 		public override void Render()
 		{
-			using( Dib dib = D3ViewOpenGL.MakeTextDib( m_text, m_font, m_color, m_backColor ) )
-			{
-				((D3ViewOpenGL)m_renderer).DrawDib( m_location, dib );
-			}
+			((D3ViewOpenGL)m_renderer).DrawText( m_location, m_text, m_font, m_color, m_backColor );
 		}
 		#endregion 描画
 	}
