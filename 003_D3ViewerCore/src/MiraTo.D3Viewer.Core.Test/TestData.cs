@@ -17,12 +17,20 @@ namespace MiraTo.D3Viewer.Core.Test
             return (int)(65535 * Math.Max(0.0, 1.0 - 2.0 * (dx * dx + dy * dy)));
         }
 
-        /// <summary>A D3ViewerData holding a dome, 1 um per pixel and 1 nm per height step.</summary>
-        public static unsafe D3ViewerData MakeData(int width, int height, bool withTexture)
+        /// <summary>A D3ViewerData holding a dome, 1 um per pixel and 1 nm per height step;
+        /// withImages adds a green texture and a brightness image that grows from left to right.</summary>
+        public static unsafe D3ViewerData MakeData(int width, int height, bool withImages)
         {
             Dib texture = null;
-            if (withTexture)
+            Dib brightness = null;
+            if (withImages)
             {
+                brightness = new Dib(width, height, ImageTypes.RGB24);
+                byte* b = (byte*)brightness.DibBits.ToPointer();
+                for (int i = 0; i < width * height; i++)
+                {
+                    b[i * 3] = b[i * 3 + 1] = b[i * 3 + 2] = (byte)(255 * (i % width) / width);
+                }
                 texture = new Dib(width, height, ImageTypes.RGB24);
                 byte* t = (byte*)texture.DibBits.ToPointer();
                 for (int i = 0; i < width * height; i++)
@@ -32,7 +40,7 @@ namespace MiraTo.D3Viewer.Core.Test
                     t[i * 3 + 2] = 0;
                 }
             }
-            D3ViewerData data = new D3ViewerData(new Size(width, height), texture, null, new Size(0, 0), true);
+            D3ViewerData data = new D3ViewerData(new Size(width, height), texture, brightness, new Size(0, 0), true);
             ushort* p = (ushort*)data.ModelData.HeightData.Data.ToPointer();
             for (int y = 0; y < height; y++)
             {

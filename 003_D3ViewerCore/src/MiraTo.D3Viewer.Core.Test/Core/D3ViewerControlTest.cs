@@ -44,13 +44,22 @@ namespace MiraTo.D3Viewer.Core.Test.Core
                     Action[] changes = {
                         delegate { settings.D3DispMode = DisplayMethods.Texture; },
                         delegate { settings.D3DispMode = DisplayMethods.WireFrame; },
+                        delegate { settings.D3DispMode = DisplayMethods.Brightness; },
+                        delegate { settings.D3DispMode = DisplayMethods.TextureSurfaceBlend; },
                         delegate { settings.D3DispMode = DisplayMethods.Surface; },
                         delegate { settings.D3RatioZ = 3.0; },
                         delegate { settings.MeshEnable = true; },
+                        delegate { settings.MeshColor = Color.Red; },
+                        delegate { settings.MeshDivideCountX = settings.MeshDivideCountY = 3; },
                         delegate { settings.EnablePerspective = false; },
                         delegate { settings.PseudoColor = PseudoColors.Mono; },
+                        delegate { settings.SetPseudoPalette(new[] { Color.Yellow, Color.Purple }); },
+                        delegate { settings.LightData.SetPosition(0.7, 0.0, -0.7); },
                         delegate { settings.InvertZ = true; },
                         delegate { settings.BackgroundColor = Color.Navy; },
+                        delegate { settings.D3DispAxes = false; },
+                        delegate { settings.D3DispScaleLine = false; },
+                        delegate { settings.ColorGuideStyle = ColorGuideStyle.D2; },
                     };
                     Bitmap before = (Bitmap)control.GetImage();
                     foreach (Action change in changes)
@@ -61,9 +70,11 @@ namespace MiraTo.D3Viewer.Core.Test.Core
                         before.Dispose();
                         before = after;
                     }
-                    before.Save("/tmp/settings.png");
+                    before.Dispose();
 
-                    // the memory-DC copy draws the same view
+                    // the memory-DC copy draws the same view, without the 2D colour guide of the window's renderer
+                    settings.ColorGuideStyle = ColorGuideStyle.D3;
+                    before = (Bitmap)control.GetImage();
                     using (Bitmap noItems = (Bitmap)control.GetImageNoItems())
                     using (Bitmap background = new Bitmap(before.Width, before.Height))
                     {
