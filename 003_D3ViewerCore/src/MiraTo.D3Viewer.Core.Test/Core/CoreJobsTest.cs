@@ -235,11 +235,14 @@ namespace MiraTo.D3Viewer.Core.Test.Core
             standard.MouseMove(view, Mouse(MouseButtons.Left, 50, 80));
             standard.MouseUp(view, Mouse(MouseButtons.Left, 50, 80));
             Assert.AreNotEqual(z, modelView.TranslateMatrix[2, 3], "left drag moves in depth");
-            double r = modelView.RotateMatrix[0, 0];
+            // a right drag across a quarter of the width turns by a quarter of RotateYRatio
+            modelView.Reset();
             standard.MouseDown(view, Mouse(MouseButtons.Right, 50, 50));
-            standard.MouseMove(view, Mouse(MouseButtons.Right, 90, 50));
-            standard.MouseUp(view, Mouse(MouseButtons.Right, 90, 50));
-            Assert.AreNotEqual(r, modelView.RotateMatrix[0, 0], "right drag rotates");
+            standard.MouseMove(view, Mouse(MouseButtons.Right, 50 + view.Width / 4, 50));
+            standard.MouseUp(view, Mouse(MouseButtons.Right, 50 + view.Width / 4, 50));
+            Assert.AreNotEqual(view.Width, view.Height);
+            Assert.AreEqual(Math.Cos(2.4 / 4), modelView.RotateMatrix[0, 0], 0.02, "right drag rotates");
+            double r;
 
             OmronD3Operation omron = new OmronD3Operation(m_control);
             m_control.SetOperation(omron);
@@ -272,6 +275,22 @@ namespace MiraTo.D3Viewer.Core.Test.Core
             light.MouseMove(view, Mouse(MouseButtons.Left, 90, 50));
             light.MouseUp(view, Mouse(MouseButtons.Left, 90, 50));
             Assert.AreNotEqual(lightX, m_data.ApplicationData.LightData.X, "drag moves the light");
+        }
+
+        [Test]
+        public void PickingAndEyeDistanceRoundTrip()
+        {
+            m_control.Render();
+            Point centre = new Point(m_control.Width / 2, m_control.Height / 2);
+            Point3D onSurface = m_control.Renderer.GetD3Position(centre);
+            Assert.IsFalse(onSurface.IsEmpty);
+            Point back = m_control.Renderer.GetD2Position(onSurface);
+            Assert.AreEqual(centre.X, back.X, 1);
+            Assert.AreEqual(centre.Y, back.Y, 1);
+            Assert.IsTrue(m_control.Renderer.GetD3Position(new Point(1, 1)).IsEmpty, "nothing drawn in the corner");
+
+            m_control.AdjustEyeDistance(0.5, 0);
+            Assert.AreEqual(0.5, m_control.GetShapeRatio(0), 1e-9);
         }
 
         [Test]
