@@ -30,7 +30,6 @@ extern int GdipDisposeImage(GpBitmap *image);
 /* ---- Win32 constants ---- */
 #define PFD_DOUBLEBUFFER   0x00000001
 #define PFD_DRAW_TO_BITMAP 0x00000008
-#define OBJ_FONT           6
 #define OBJ_BITMAP         7
 #define GMEM_ZEROINIT      0x0040
 #define MEM_RELEASE        0x8000
@@ -309,7 +308,6 @@ void *GetCurrentObject(DC *dc, unsigned int type)
 	Bitmap *b;
 	int x, y;
 	if (dc == NULL) return NULL;
-	if (type == OBJ_FONT) return dc->font;
 	if (type != OBJ_BITMAP) return NULL;
 	if (dc->memory) return dc->bitmap ? dc->bitmap->gp : NULL;
 	if (!XGetWindowAttributes(d, dc->window, &wa)) return NULL;

@@ -20,7 +20,6 @@ namespace MiraTo.D3Viewer.Core.Test.Core
                 using (Form form = TestData.ShowControl(data, out control))
                 using (Bitmap image = (Bitmap)control.GetImage())
                 {
-                    image.Save("/tmp/surface.png");
                     Color background = data.ApplicationData.BackgroundColor;
                     Color corner = image.GetPixel(1, 1);
                     Color centre = image.GetPixel(image.Width / 2, image.Height / 2);
