@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using MiraTo.D2Model.Roi;
+using MiraTo.D3Viewer.Core.D3Model;
 using NUnit.Framework;
 
 namespace MiraTo.D3Viewer.Core.Test.Core
@@ -71,8 +73,14 @@ namespace MiraTo.D3Viewer.Core.Test.Core
                     }
                     before.Dispose();
 
-                    // the memory-DC copy draws the same view, without the 2D colour guide of the window's renderer
+                    // the memory-DC copy draws the same view in the same colours, without the 2D colour guide
+                    // and the front models of the window's renderer
                     settings.ColorGuideStyle = ColorGuideStyle.D3;
+                    D3Sphere marker = new D3Sphere(control.Renderer);
+                    marker.Center = new Point3D(-0.6, 0.4, 0.0);
+                    marker.Radius = 0.1;
+                    marker.Color = Color.Magenta;
+                    control.Renderer.FrontModels.Add(marker);
                     before = (Bitmap)control.GetImage();
                     using (Bitmap noItems = (Bitmap)control.GetImageNoItems())
                     using (Bitmap background = new Bitmap(before.Width, before.Height))
@@ -83,11 +91,28 @@ namespace MiraTo.D3Viewer.Core.Test.Core
                         }
                         int drawn = TestData.CountDifferentPixels(before, background);
                         Assert.AreEqual(drawn, TestData.CountDifferentPixels(noItems, background), drawn / 10);
+                        Point centre = new Point(before.Width / 2, before.Height / 2);
+                        Assert.AreEqual(before.GetPixel(centre.X, centre.Y).ToArgb(), noItems.GetPixel(centre.X, centre.Y).ToArgb());
+                        Assert.Greater(CountPixels(before, Color.Magenta), 0);
+                        Assert.AreEqual(0, CountPixels(noItems, Color.Magenta));
                     }
                     before.Dispose();
                     control.SetData(null);
                 }
             }
+        }
+
+        private static int CountPixels(Bitmap image, Color color)
+        {
+            int count = 0;
+            for (int y = 0; y < image.Height; y++)
+            {
+                for (int x = 0; x < image.Width; x++)
+                {
+                    count += (image.GetPixel(x, y).ToArgb() == color.ToArgb()) ? 1 : 0;
+                }
+            }
+            return count;
         }
     }
 }

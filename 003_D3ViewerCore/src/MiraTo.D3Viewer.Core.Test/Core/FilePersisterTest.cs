@@ -143,9 +143,10 @@ namespace MiraTo.D3Viewer.Core.Test.Core
             using (D3ViewerData data = Load(fileName))
             {
                 Assert.AreEqual(new Size(2, 2), data.ModelData.ImageSize);
-                Assert.AreEqual(0, data.GetHeight(0, 0));
-                Assert.AreEqual(65535, data.GetHeight(1, 1));
-                Assert.AreEqual((int)Math.Round(65535 / 2.0), data.GetHeight(1, 0));
+                // the smallest Y is the bottom row, where the Y axis starts
+                Assert.AreEqual(0, data.GetHeight(0, 1));
+                Assert.AreEqual(65535, data.GetHeight(1, 0));
+                Assert.AreEqual((int)Math.Round(65535 / 2.0), data.GetHeight(1, 1));
                 Assert.AreEqual(2.0, data.ModelData.RealSizePerPixX);
                 Assert.AreEqual(4.0 / 65535, data.ModelData.GCalibration, 1e-12);
                 CsvFormatDependentData offsets = (CsvFormatDependentData)data.FormatDependentData;

@@ -100,8 +100,6 @@ namespace MiraTo.D3Viewer.Core
 			this.m_zTable = new double[65536];
 			this.CreateLookupTables();
 			this.Setup(size);
-			this.MakeSurfaceDib();
-			this.SetupTexture();
 		}
 		public void Reset(System.Drawing.Size size, HDC__* hDC)
 		{

@@ -100,6 +100,10 @@ namespace MiraTo.D3Viewer.Core
 				this.m_models.Add(new NumberFixedAxes(this, this.m_data));
 			}
 			this.m_models.Add(new ColorGuide(this, this.m_data));
+			if (this.m_texture == null) {
+				this.MakeSurfaceDib();
+				this.SetupTexture();
+			}
 		}
 
 		/// <summary>

@@ -78,7 +78,7 @@ namespace MiraTo.D3Viewer.Core
 				{
 					for (int x = 0; x < width; x++)
 					{
-						p[width * (height - 1 - y) + x] = (ushort)Math.Round((rows[y][x].Z - minZ) * 65535 / range);
+						p[width * y + x] = (ushort)Math.Round((rows[y][x].Z - minZ) * 65535 / range);
 					}
 				}
 			}
