@@ -16,6 +16,7 @@ namespace MiraTo.D3Viewer.Wellatec
 		#region フィールド
 
 		private D3ViewerControl d3ViewerControl_;
+		private D2ViewerControl d2ViewerControl_;
 		private OpenFileDialog openTdvFileDialog_;
 		private PrintPreviewDialog screenShotPreviewDialog_;
 		private NumericUpDown zMagInput_;
@@ -115,7 +116,17 @@ namespace MiraTo.D3Viewer.Wellatec
 
 		public void SetData(D3ViewerData data)
 		{
+			if (d3ViewerControl_.D3ViewerData != null)
+			{
+				d3ViewerControl_.D3ViewerData.ApplicationData.Change -= new D3ViewerApplicationDataChangedEventHandler(ApplicationData_Change);
+			}
 			d3ViewerControl_.SetData(data);
+			d2ViewerControl_.SetData(data);
+			if (data != null)
+			{
+				data.ApplicationData.Change += new D3ViewerApplicationDataChangedEventHandler(ApplicationData_Change);
+			}
+			d2ViewerControl_.Visible = data != null && data.ApplicationData.D2Visible;
 		}
 
 		public void SetTitle(string fileName)
@@ -160,6 +171,14 @@ namespace MiraTo.D3Viewer.Wellatec
 			}
 		}
 
+		/// <summary>
+		/// 2D 画像の表示・非表示をデータの設定に合わせる
+		/// </summary>
+		private void ApplicationData_Change(object sender, D3ViewerApplicationDataChangedEventArgs e)
+		{
+			d2ViewerControl_.Visible = ((D3ViewerApplicationData)sender).D2Visible;
+		}
+
 		private void zMagInput_ValueChanged(object sender, EventArgs e)
 		{
 			D3ViewerData data = d3ViewerControl_.D3ViewerData;
@@ -202,6 +221,11 @@ namespace MiraTo.D3Viewer.Wellatec
 
 			d3ViewerControl_ = new D3ViewerControl();
 			d3ViewerControl_.Dock = DockStyle.Fill;
+			d2ViewerControl_ = new D2ViewerControl();
+			d2ViewerControl_.Dock = DockStyle.Bottom;
+			d2ViewerControl_.Height = 240;
+			d2ViewerControl_.Visible = false;
+			d2ViewerControl_.Resize += delegate { d2ViewerControl_.AdjustFitRate(); };
 
 			openTdvFileDialog_ = new OpenFileDialog();
 			string patterns = string.Empty;
@@ -257,7 +281,6 @@ namespace MiraTo.D3Viewer.Wellatec
 			dispMethodInvoker_.Add(AddMenuItem(dispMethod, "&Pseudo Color"), DisplayMethods.Surface);
 			dispMethodInvoker_.Add(AddMenuItem(dispMethod, "&Wire Frame"), DisplayMethods.WireFrame);
 			dispMethodInvoker_.Add(AddMenuItem(dispMethod, "&Brightness"), DisplayMethods.Brightness);
-			dispMethodInvoker_.Add(AddMenuItem(dispMethod, "Raw Image && Pseudo Color B&lend"), DisplayMethods.TextureSurfaceBlend);
 			pseudoUserInvoker.Add(AddMenuItem(view, "&User Palette..."));
 			MenuItem d2DispMethod = AddMenuItem(view, "&2D Display Method");
 			d2DispMethodInvoker_.Add(AddMenuItem(d2DispMethod, "&Raw Image"), DisplayMethods.Texture);
@@ -291,16 +314,15 @@ namespace MiraTo.D3Viewer.Wellatec
 			tabs.Dock = DockStyle.Fill;
 
 			TabPage display = new TabPage("Display");
-			MenuGroupBox method = AddControl(display, new MenuGroupBox(), 4, 4, 204, 150, "Display Method");
+			MenuGroupBox method = AddControl(display, new MenuGroupBox(), 4, 4, 204, 126, "Display Method");
 			dispMethodInvoker_.Add(AddControl(method, new CustomRadioButton(), 10, 22, 180, 22, "Raw Image"), DisplayMethods.Texture);
 			dispMethodInvoker_.Add(AddControl(method, new CustomRadioButton(), 10, 46, 180, 22, "Pseudo Color"), DisplayMethods.Surface);
 			dispMethodInvoker_.Add(AddControl(method, new CustomRadioButton(), 10, 70, 180, 22, "Wire Frame"), DisplayMethods.WireFrame);
 			dispMethodInvoker_.Add(AddControl(method, new CustomRadioButton(), 10, 94, 180, 22, "Brightness"), DisplayMethods.Brightness);
-			dispMethodInvoker_.Add(AddControl(method, new CustomRadioButton(), 10, 118, 180, 22, "Blend"), DisplayMethods.TextureSurfaceBlend);
-			scaleInvoker_.Add(AddControl(display, new CustomCheckBox(), 14, 162, 180, 22, "Scale"));
-			perspectiveInvoker_.Add(AddControl(display, new CustomCheckBox(), 14, 186, 180, 22, "Perspective"));
-			invertZInvoker_.Add(AddControl(display, new CustomCheckBox(), 14, 210, 180, 22, "Invert Z"));
-			pseudoUserInvoker.Add(AddControl(display, new StandardButton(), 14, 240, 180, 26, "User Palette..."));
+			scaleInvoker_.Add(AddControl(display, new CustomCheckBox(), 14, 138, 180, 22, "Scale"));
+			perspectiveInvoker_.Add(AddControl(display, new CustomCheckBox(), 14, 162, 180, 22, "Perspective"));
+			invertZInvoker_.Add(AddControl(display, new CustomCheckBox(), 14, 186, 180, 22, "Invert Z"));
+			pseudoUserInvoker.Add(AddControl(display, new StandardButton(), 14, 216, 180, 26, "User Palette..."));
 			tabs.TabPages.Add(display);
 
 			TabPage height = new TabPage("Height");
@@ -341,6 +363,7 @@ namespace MiraTo.D3Viewer.Wellatec
 			side.Controls.Add(tabs);
 			side.Controls.Add(title);
 			Controls.Add(d3ViewerControl_);
+			Controls.Add(d2ViewerControl_);
 			Controls.Add(side);
 			ResumeLayout(false);
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using MiraTo.D3Viewer.Wellatec;
@@ -121,6 +122,41 @@ namespace MiraTo.D3Viewer.Core.Test.App
             ProgramDriver.AnswerNextDialog(DialogResult.OK, null);
             ProgramDriver.Click(m_form, "View", "Mesh Color...");
             Assert.AreNotEqual(System.Drawing.Color.White.ToArgb(), app.MeshColor.ToArgb());
+        }
+
+        [Test]
+        public void TwoDViewFollowsItsCommands()
+        {
+            string fileName = Path.ChangeExtension(m_fileName, ".tdv");
+            using (D3ViewerData data = TestData.MakeData(16, 12, true))
+            {
+                FilePersisterFactory.GetInstance(fileName).Save(fileName, data);
+            }
+            try
+            {
+                m_form = ProgramDriver.Start(fileName);
+                D2ViewerControl viewer = ProgramDriver.Find<D2ViewerControl>(m_form, delegate(D2ViewerControl c) { return true; });
+                Assert.IsTrue(viewer.Visible);
+                ProgramDriver.Click(m_form, "View", "2D Visible");
+                Assert.IsFalse(viewer.Visible);
+                ProgramDriver.Click(m_form, "View", "2D Visible");
+                Assert.IsTrue(viewer.Visible);
+
+                ProgramDriver.Click(m_form, "View", "2D Display Method", "Raw Image");
+                using (Bitmap image = (Bitmap)viewer.GetImage(new Size(16, 12)))
+                {
+                    Assert.AreEqual(Color.FromArgb(0, 200, 0).ToArgb(), image.GetPixel(8, 6).ToArgb(), "the green texture");
+                }
+                ProgramDriver.Click(m_form, "View", "2D Display Method", "Pseudo Color");
+                using (Bitmap image = (Bitmap)viewer.GetImage(new Size(16, 12)))
+                {
+                    Assert.AreEqual(255, image.GetPixel(8, 6).R, "the top of the dome is red");
+                }
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
         }
 
         [Test]
