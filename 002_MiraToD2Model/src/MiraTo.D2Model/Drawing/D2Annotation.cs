@@ -119,6 +119,7 @@ namespace MiraTo.D2Model.Drawing
 				Matrix mNew = new Matrix();
 				mNew.Scale(1f, 1f);
 				g.Transform = mNew;
+				mNew.Dispose();
 
 				// 必要な領域のサイズを求める
 				SizeF strSize = g.MeasureString(strAnnotation, font);
@@ -172,6 +173,7 @@ namespace MiraTo.D2Model.Drawing
 			finally
 			{
 				g.Transform = m;
+				m.Dispose();
 			}
 		}
 

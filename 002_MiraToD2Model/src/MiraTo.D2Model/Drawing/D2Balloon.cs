@@ -154,6 +154,7 @@ namespace MiraTo.D2Model.Drawing
 				Matrix mNew = new Matrix();
 				mNew.Scale(1f, 1f);
 				g.Transform = mNew;
+				mNew.Dispose();
 
 				PointF[] pts ;
 
@@ -449,6 +450,7 @@ namespace MiraTo.D2Model.Drawing
 			finally
 			{
 				g.Transform = m;
+				m.Dispose();
 			}
 		}
 

@@ -71,6 +71,7 @@ namespace MiraTo.D2Model.Drawing
 			{
 				Matrix matrix = g.Transform;
 				float widthModifier = Math.Max(1f / matrix.Elements[0], 1f / matrix.Elements[3]);
+				matrix.Dispose();
 				if (this.Roi != null)
 				{
 					using (Pen pen = new Pen(Color, Width * widthModifier))

@@ -59,6 +59,7 @@ namespace MiraTo.D2Model.Drawing
 
 			Matrix matrix = g.Transform;
 			float widthModifier = Math.Max(1f / matrix.Elements[0], 1f / matrix.Elements[3]);
+			matrix.Dispose();
 			using (Pen pen = new Pen(Color, Width * widthModifier))
 			{
 				pen.DashStyle = dashStyle;
