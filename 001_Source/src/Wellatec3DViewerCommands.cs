@@ -29,6 +29,10 @@ namespace MiraTo.D3Viewer.Wellatec.Command
 			{
 				D3ViewerMB.ShowError(Messages.ErrCopyBitmap);
 			}
+			catch (System.Runtime.InteropServices.ExternalException)
+			{
+				D3ViewerMB.ShowError(Messages.ErrCopyBitmap);
+			}
 			Cursor.Current = Cursors.Default;
 		}
 	}
@@ -143,8 +147,10 @@ namespace MiraTo.D3Viewer.Wellatec.Command
 		{
 			Size szNew = new Size((int)(orgImage.Size.Width * dRatio), (int)(orgImage.Size.Height * dRatio));
 			Image strechImage = new Bitmap(szNew.Width, szNew.Height);
-			Graphics grp = Graphics.FromImage(strechImage);
-			grp.DrawImage(orgImage, 0, 0, strechImage.Width, strechImage.Height);
+			using (Graphics grp = Graphics.FromImage(strechImage))
+			{
+				grp.DrawImage(orgImage, 0, 0, strechImage.Width, strechImage.Height);
+			}
 
 			return strechImage;
 		}
@@ -312,6 +318,7 @@ namespace MiraTo.D3Viewer.Wellatec.Command
 				// 画像は256px 必要
 				if (myImage.Width < 256)
 				{
+					myImage.Dispose();
 					MessageBox.Show(MessageResource.GetMessage("ImageWidthTooSmall"));
 					return;
 				}
@@ -322,6 +329,7 @@ namespace MiraTo.D3Viewer.Wellatec.Command
 				{
 					tmpPalette[i] = myImage.GetPixel(i, 0);
 				}
+				myImage.Dispose();
 				
 				CommandInvoker invoker_ = (CommandInvoker)invoker;
 				MainForm form = (MainForm)receiver;
@@ -531,6 +539,7 @@ namespace MiraTo.D3Viewer.Wellatec.Command
 				// 画像は256px 必要
 				if (myImage.Width < 256)
 				{
+					myImage.Dispose();
 					MessageBox.Show(MessageResource.GetMessage("ImageWidthTooSmall"));
 					return;
 				}
@@ -541,6 +550,7 @@ namespace MiraTo.D3Viewer.Wellatec.Command
 				{
 					tmpPalette[i] = myImage.GetPixel(i, 0);
 				}
+				myImage.Dispose();
 				
 				CommandInvoker invoker_ = (CommandInvoker)invoker;
 				MainForm form = (MainForm)receiver;

@@ -256,7 +256,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 					}
 					else if (this.image != null)
 					{
-						g.DrawRectangle(pen, imageRect.X - 1, imageRect.Y - 1, imageRect.Width - 2, imageRect.Height - 2);
+						g.DrawRectangle(pen, imageRect.X - 1, imageRect.Y - 1, imageRect.Width + 2, imageRect.Height + 2);
 					}
 				}
 				else
@@ -344,7 +344,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 					this.textArea.X = 0;
 					this.textArea.Y = 0;
 					this.textArea.Width = this.control.Width;
-					this.textArea.Height = this.control.Height - imageRect.Y - ButtonDrawer.ImageToTextSpan;
+					this.textArea.Height = imageRect.Y - ButtonDrawer.ImageToTextSpan;
 					break;
 				case TextImageRelation.ImageBeforeText:
 					this.textArea.X = imageRect.Right + ButtonDrawer.ImageToTextSpan;
@@ -355,7 +355,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 				case TextImageRelation.TextBeforeImage:
 					this.textArea.X = 0;
 					this.textArea.Y = 0;
-					this.textArea.Width = this.control.Width - imageRect.X - ButtonDrawer.ImageToTextSpan;
+					this.textArea.Width = imageRect.X - ButtonDrawer.ImageToTextSpan;
 					this.textArea.Height = this.control.Height;
 					break;
 			}

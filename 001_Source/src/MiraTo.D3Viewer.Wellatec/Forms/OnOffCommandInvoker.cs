@@ -8,6 +8,7 @@ namespace MiraTo.D3Viewer.Wellatec.Forms
 	public class OnOffCommandInvoker : BaseCommandInvoker
 	{
 		private bool			bChecked_;
+		private bool			bUpdating_;
 		private ArrayList		miList_ = new ArrayList();
 		private ArrayList		cbxList_ = new ArrayList();
 
@@ -76,7 +77,9 @@ namespace MiraTo.D3Viewer.Wellatec.Forms
 			bChecked_ = !mi.Checked;
 
 			SetMenuItemChecked();
+			bUpdating_ = true;
 			SetCheckBoxChecked();
+			bUpdating_ = false;
 			InvokeCommand();
 		}
 
@@ -88,7 +91,10 @@ namespace MiraTo.D3Viewer.Wellatec.Forms
 
 			SetMenuItemChecked();
 
-			InvokeCommand();
+			if ( !bUpdating_ )
+			{
+				InvokeCommand();
+			}
 		}
 
 

@@ -91,6 +91,10 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 			base.OnHandleCreated(e);
 
 			// 背景画像があるコントロール（コントロールがない場合はnull）
+			if (backgroundImageContainer != null)
+			{
+				backgroundImageContainer.BackgroundRedraw -= new EventHandler(backgroundImageContainer_BackgroundRedraw);
+			}
 			this.backgroundImageContainer = CustomControlUtil.GetBackgroundImageContainer(this);
 			if (backgroundImageContainer != null)
 			{
@@ -137,9 +141,9 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 		/// </summary>
 		private void SetBackgroundImage()
 		{
-			if (backgroundImageContainer == null)
+			if (backgroundImageContainer == null || Width <= 0 || Height <= 0)
 			{
-				// 背景色を取得できる親コントロールが無い場合は何もしない
+				// 背景色を取得できる親コントロールが無い場合、大きさが無い場合は何もしない
 				return;
 			}
 

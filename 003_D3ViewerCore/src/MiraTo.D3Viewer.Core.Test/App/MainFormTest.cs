@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -105,9 +106,13 @@ namespace MiraTo.D3Viewer.Core.Test.App
             ProgramDriver.Click(m_form, "View", "2D Display Method", "Raw Image");
             Assert.AreEqual(DisplayMethods.Surface, app.D2DispMode);
 
+            // the menu item and the side panel's check box share the command, which runs once
+            List<D3ViewerApplicationChangedData> changes = new List<D3ViewerApplicationChangedData>();
+            app.Change += delegate(object sender, D3ViewerApplicationDataChangedEventArgs e) { changes.Add(e.ChangedData); };
             ProgramDriver.Click(m_form, "View", "Scale");
             Assert.IsFalse(app.D3DispAxes);
             Assert.IsFalse(app.D3DispScaleLine);
+            CollectionAssert.AreEqual(new[] { D3ViewerApplicationChangedData.D3DispAxes, D3ViewerApplicationChangedData.D3DispScaleLine }, changes);
             ProgramDriver.Click(m_form, "View", "Perspective");
             Assert.IsFalse(app.EnablePerspective);
             ProgramDriver.Click(m_form, "View", "Invert Z");

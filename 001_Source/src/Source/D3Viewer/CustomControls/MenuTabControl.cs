@@ -104,7 +104,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 
 		protected override void OnPaint(PaintEventArgs e)
 		{
-			if(this.SelectedTab.BackColor != this.tabPageColor)
+			if(this.SelectedTab != null && this.SelectedTab.BackColor != this.tabPageColor)
 			{
 				this.SelectedTab.BackColor = this.tabPageColor;
 			}
@@ -115,7 +115,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 			}
 
 			// タブページ背景塗りつぶし
-			Rectangle tabRect = this.GetTabRect(0);
+			Rectangle tabRect = (this.TabCount > 0) ? this.GetTabRect(0) : Rectangle.Empty;
 			Rectangle tabPageRect = new Rectangle(0, tabRect.Bottom, this.Width, this.Height - tabRect.Bottom);
 			tabPageRect.Intersect(e.ClipRectangle);
 			using(SolidBrush br = new SolidBrush(this.tabPageColor))
@@ -152,7 +152,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 			}
 					
 			// フォーカス枠
-			if(this.Focused)
+			if(this.Focused && this.SelectedIndex >= 0)
 			{
 				Rectangle rc = this.GetTabRect(this.SelectedIndex);
 				if(rc.IntersectsWith(e.ClipRectangle))
@@ -218,7 +218,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 
 		private void SetBackgroundImage()
 		{
-			if(this.backgroundImageContainer == null)
+			if(this.backgroundImageContainer == null || this.Width <= 0 || this.Height <= 0)
 			{
 				return;
 			}

@@ -28,6 +28,11 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 
 		private void SetBackgroundImage()
 		{
+			if(this.Width <= 0 || this.Height <= 0)
+			{
+				return;
+			}
+
 			Image oldImage = this.BackgroundImage;
 			Image newImage = new Bitmap(this.Width, this.Height);
 

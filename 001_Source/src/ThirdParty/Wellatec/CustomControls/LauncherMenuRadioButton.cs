@@ -119,7 +119,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls {
 			if(this.Enabled == false) { // Enable=false
 				this.drawer.BackgroundImage = DisableImage;
 				this.drawer.TextColor = CustomControlUtil.TextDisableColor;
-			} else if(this.Checked == true || this.mouseStatus == ButtonMouseStatuses.Over) {
+			} else if(this.Checked == true || (this.mouseStatus & ButtonMouseStatuses.Over) == ButtonMouseStatuses.Over) {
 				// Checked=true or mouse on.
 				// ボタン押していないかどうかは見ない, つまり押しているときも強調する
 				this.drawer.BackgroundImage = OnImage;

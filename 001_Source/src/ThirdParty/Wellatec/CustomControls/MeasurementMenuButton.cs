@@ -131,6 +131,8 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls {
 				this.isDisabled = value;
 				if(this.isDisabled && this.Enabled) {
 					this.Enabled = false;
+				} else if(!this.isDisabled && !this.Enabled) {
+					this.Enabled = true;
 				} else {
 					this.Invalidate();
 				}

@@ -82,6 +82,10 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls {
 		protected override void OnHandleCreated(EventArgs e) {
 			base.OnHandleCreated(e);
 			// バックグラウンド変更
+			if(this.backgroundImageContainer != null) {
+				this.backgroundImageContainer.BackgroundRedraw -=
+					new EventHandler(this.backgroundImageContainer_BackgroundRedraw);
+			}
 			this.backgroundImageContainer =
 				CustomControlUtil.GetBackgroundImageContainer(this);
 			if(this.backgroundImageContainer != null) {
@@ -133,7 +137,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls {
 		/// 背景イメージの設定
 		/// </summary>
 		private void SetBackgroundImage() {
-			if(this.backgroundImageContainer == null) {
+			if(this.backgroundImageContainer == null || this.Width <= 0 || this.Height <= 0) {
 				return;
 			}
 			// 背景イメージを生成

@@ -126,7 +126,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls {
 				this.drawer.TextColor = CustomControlUtil.TextDisableColor;
 			} else {
 				bool isOn = false;
-				if(this.mouseStatus == ButtonMouseStatuses.Over) {
+				if((this.mouseStatus & ButtonMouseStatuses.Over) == ButtonMouseStatuses.Over) {
 					// Mouse on
 					isOn = true;
 				} else if(this.Checked) {
