@@ -148,9 +148,9 @@ namespace MiraTo.D3Viewer.Core
             Point mp2 = GetModelPoint(xIndex + 1, yIndex + 1);
 
             double x1, y1, x2, y2, x3, y3;
-            double d1 = System.Math.Pow(x - mp1.X, 2.0) + System.Math.Pow(y - mp1.Y, 2.0);
-            double d2 = System.Math.Pow(x - mp2.X, 2.0) + System.Math.Pow(y - mp2.Y, 2.0);
-            if (System.Math.Sqrt(d1) < System.Math.Sqrt(d2))
+            double d1 = (x - mp1.X) / (double)(mp2.X - mp1.X);
+            double d2 = (y - mp1.Y) / (double)(mp2.Y - mp1.Y);
+            if (d1 + d2 < 1.0)
             {
                 x1 = mp1.X;
                 y1 = mp1.Y;

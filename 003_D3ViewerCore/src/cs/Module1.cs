@@ -406,7 +406,7 @@ internal partial class Module1 {
 
                     case 23:
                     case 47:
-                        num = 1;
+                        num = 0;
                         break;
 
                     default:
@@ -695,7 +695,7 @@ internal partial class Module1 {
             int num;
             int num2;
             int num3;
-            int num4 = 0;
+            int num4 = offset;
             num3 = 0;
             num2 = 0;
             num = offset;

@@ -24,6 +24,9 @@ namespace MiraTo.D3Viewer.Core {
         [DllImport("opengl32.dll")]
         private static extern void glTexCoord2d(double s, double t);
 
+        [DllImport("opengl32.dll")]
+        private static extern void glDeleteTextures(int n, ref uint textures);
+
         public unsafe TextureOpenGL(Size size) {
             uint id = 0;
             this.m_size = size;
@@ -40,6 +43,7 @@ namespace MiraTo.D3Viewer.Core {
 
         public virtual void Dispose() {
             this.SetPlugin(null);
+            glDeleteTextures(1, ref this.m_id);
             if (this.m_dib != null) {
                 this.m_dib.Dispose();
                 this.m_dib = null;

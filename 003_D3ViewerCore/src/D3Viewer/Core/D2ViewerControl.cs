@@ -45,7 +45,7 @@ namespace MiraTo.D3Viewer.Core
         }
 
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
-            this.m_data = null;
+            this.SetData(null);
             if (disposing && (this.components != null)) {
                 this.components.Dispose();
             }

@@ -80,6 +80,8 @@ namespace MiraTo.D3Viewer.Core.Test.Core
                     Assert.IsTrue(top.R == top.G && top.G == top.B, "mono palette");
                 }
             }
+            // the disposed viewer no longer follows the data
+            m_data.ApplicationData.D2PseudoColor = PseudoColors.Rainbow;
         }
 
         [Test]
@@ -126,6 +128,22 @@ namespace MiraTo.D3Viewer.Core.Test.Core
         }
 
         [Test]
+        public void SectionProfileOperationMadeBeforeTheDataTakesIt()
+        {
+            using (D2ViewerControl viewer = new D2ViewerControl())
+            {
+                viewer.SetBounds(0, 0, 80, 60);
+                m_form.Controls.Add(viewer);
+                SectionProfileOperation operation = new SectionProfileOperation(viewer);
+                viewer.SetData(m_data);
+                viewer.SetOperation(operation);
+                operation.MouseDown(viewer, Mouse(MouseButtons.Left, 40, 30));
+                operation.MouseUp(viewer, Mouse(MouseButtons.Left, 60, 30));
+                Assert.AreEqual(30, m_data.ApplicationData.SectionProfileRoi.Start.X);
+            }
+        }
+
+        [Test]
         public void PinOutsideTheClippedSurfaceIsNotDrawn()
         {
             m_data.ApplicationData.ClippingData.X2 = 19;
@@ -140,6 +158,37 @@ namespace MiraTo.D3Viewer.Core.Test.Core
                 Assert.AreEqual(0, TestData.CountDifferentPixels(before, after));
             }
             before.Dispose();
+        }
+
+        [Test]
+        public void PinStandsOnTheDrawnSurfaceAndLeavesTheLightOn()
+        {
+            m_data.ApplicationData.LightData.Enabled = true;
+            Bitmap before = (Bitmap)m_control.GetImage();
+            D3Machibari pin = new D3Machibari(m_data, m_control.Renderer);
+            pin.X = 20;
+            pin.Y = 15;
+            pin.HeadColor = Color.Magenta;
+            pin.HeadRadius = 0.05;
+            // drawn before the surface, it leaves the surface lit
+            m_control.Renderer.BackModels.Add(pin);
+            using (Bitmap after = (Bitmap)m_control.GetImage())
+            {
+                Assert.Less(TestData.CountDifferentPixels(before, after), 400);
+            }
+            before.Dispose();
+
+            // with the heights (now as high as the surface is wide) drawn at a tenth, the head stands on the lowered dome
+            m_data.ModelData.GCalibration = 0.6;
+            m_data.ApplicationData.D3RatioZ = 0.1;
+            m_control.Render();
+            Point3D top = m_control.Renderer.ModelToD3(new Point3(20, 15, m_data.GetClippedHeight(20, 15)));
+            Point head = m_control.Renderer.GetD2Position(new Point3D(top.X, top.Y, top.Z * 0.1 + pin.LineLength));
+            using (Bitmap image = (Bitmap)m_control.GetImage())
+            {
+                Color c = image.GetPixel(head.X, head.Y);
+                Assert.IsTrue(c.R > 150 && c.G < 80 && c.B > 150, "head at " + head + " is " + c);
+            }
         }
 
         [Test]
@@ -194,6 +243,33 @@ namespace MiraTo.D3Viewer.Core.Test.Core
                 renderer.FrontModels.Remove(model);
             }
             before.Dispose();
+        }
+
+        [Test]
+        public unsafe void RendererTakesHeightsOfAnotherSizeAndATextureItHasNot()
+        {
+            Bitmap before = (Bitmap)m_control.GetImage();
+            Dib heights = new Dib(60, 45, ImageTypes.Gray16);
+            ushort* p = (ushort*)heights.DibBits.ToPointer();
+            for (int i = 0; i < 60 * 45; i++)
+            {
+                p[i] = 30000;
+            }
+            m_data.BeginUpdate();
+            m_data.ModelData.HeightData.Dispose();
+            m_data.ModelData.HeightData = new HeightData(heights);
+            m_data.ModelData.ImageWidth = 60;
+            m_data.ModelData.ImageHeight = 45;
+            m_data.EndUpdate();
+            using (Bitmap after = (Bitmap)m_control.GetImage())
+            {
+                Assert.Greater(TestData.CountDifferentPixels(before, after), 100, "the flat surface replaces the dome");
+            }
+            before.Dispose();
+
+            // no mixed shading texture: selecting it leaves none current
+            m_control.Renderer.SelectTexture(RenderingTextureType.D3);
+            m_control.Renderer.SelectTexture(RenderingTextureType.MixShading);
         }
 
         [Test]

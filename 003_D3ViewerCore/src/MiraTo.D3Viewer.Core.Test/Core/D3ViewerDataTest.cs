@@ -71,10 +71,22 @@ namespace MiraTo.D3Viewer.Core.Test.Core
             using (D3ViewerData data = TestData.MakeData(8, 6, true))
             {
                 data.ApplicationData.MeshEnable = true;
+                data.ApplicationData.D2PseudoColor = PseudoColors.Mono;
+                data.ApplicationData.D3DispAxes = false;
+                data.ApplicationData.GraduationZDivide = 7;
+                data.ApplicationData.ScaleColor = Color.Red;
+                data.ApplicationData.ColorGuideStyle = ColorGuideStyle.D2;
+                data.ApplicationData.D2Visible = false;
                 D3ViewerData clone = (D3ViewerData)data.Clone();
                 Assert.AreNotEqual(data.ModelData.DibTexture.DibBits, clone.ModelData.DibTexture.DibBits);
                 Assert.AreEqual(data.GetHeight(4, 3), clone.GetHeight(4, 3));
                 Assert.IsTrue(clone.ApplicationData.MeshEnable);
+                Assert.AreEqual(PseudoColors.Mono, clone.ApplicationData.D2PseudoColor);
+                Assert.IsFalse(clone.ApplicationData.D3DispAxes);
+                Assert.AreEqual(7, clone.ApplicationData.GraduationZDivide);
+                Assert.AreEqual(Color.Red, clone.ApplicationData.ScaleColor);
+                Assert.AreEqual(ColorGuideStyle.D2, clone.ApplicationData.ColorGuideStyle);
+                Assert.IsFalse(clone.ApplicationData.D2Visible);
                 Assert.IsTrue(clone.ApplicationData.IsValidD3DispMode(DisplayMethods.Texture));
 
                 clone.Dispose();

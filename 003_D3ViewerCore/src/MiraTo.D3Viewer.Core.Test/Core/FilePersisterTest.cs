@@ -1,7 +1,9 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using NUnit.Framework;
 
 namespace MiraTo.D3Viewer.Core.Test.Core
@@ -295,6 +297,21 @@ namespace MiraTo.D3Viewer.Core.Test.Core
                 Assert.AreEqual(50, ols.Magnification);
                 Assert.IsTrue(ols.DigitalZoom);
                 Assert.IsFalse(data.IsNotHeightExists());
+            }
+
+            // where the locale writes decimals with a comma, the file's points read the same
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using (D3ViewerData data = Load(fileName))
+                {
+                    Assert.AreEqual(0.125, data.ModelData.RealSizePerPixX);
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
 

@@ -237,7 +237,9 @@ namespace MiraTo.D3Viewer.Core
 				if (iTexture != null) {
 					iTexture.SetPlugin(null);
 				}
-				this.m_currentTexture.SetPlugin(this.m_texturePlugin);
+				if (this.m_currentTexture != null) {
+					this.m_currentTexture.SetPlugin(this.m_texturePlugin);
+				}
 			}
 		}
 		
@@ -393,8 +395,9 @@ namespace MiraTo.D3Viewer.Core
 		private void SetupFont([MarshalAs(UnmanagedType.U2)] char ch)
 		{
 			HFONT__* hFONT__ = (HFONT__*)0;
+			IntPtr handle = IntPtr.Zero;
 			if (this.m_data.ApplicationData.Font != null) {
-				IntPtr handle = this.m_data.ApplicationData.Font.ToHfont();
+				handle = this.m_data.ApplicationData.Font.ToHfont();
 				hFONT__ = (HFONT__*)handle.ToPointer();
 				hFONT__ = (HFONT__*)OpenGLAPI.SelectObject(this.m_hDC, hFONT__);
 			}
@@ -406,19 +409,22 @@ namespace MiraTo.D3Viewer.Core
 			OpenGLAPI.wglUseFontBitmapsW(this.m_hDC, num, 1u, (uint)ch);
 			if (this.m_data.ApplicationData.Font != null) {
 				OpenGLAPI.SelectObject(this.m_hDC, hFONT__);
+				Module1.DeleteObject(handle.ToPointer());
 			}
 		}
 		private void SetupFont(sbyte ch)
 		{
 			HFONT__* hFONT__ = (HFONT__*)0;
+			IntPtr handle = IntPtr.Zero;
 			if (this.m_data.ApplicationData.Font != null) {
-				IntPtr handle = this.m_data.ApplicationData.Font.ToHfont();
+				handle = this.m_data.ApplicationData.Font.ToHfont();
 				hFONT__ = (HFONT__*)handle.ToPointer();
 				hFONT__ = (HFONT__*)OpenGLAPI.SelectObject(this.m_hDC, hFONT__);
 			}
 			OpenGLAPI.wglUseFontBitmapsA(this.m_hDC, (uint)ch, 1u, (uint)ch);
 			if (this.m_data.ApplicationData.Font != null) {
 				OpenGLAPI.SelectObject(this.m_hDC, hFONT__);
+				Module1.DeleteObject(handle.ToPointer());
 			}
 		}
 		private void DisposeFont()
@@ -426,6 +432,8 @@ namespace MiraTo.D3Viewer.Core
 			for (sbyte b = 48; (int)b <= 57; b = (sbyte)((int)b + 1)) {
 				OpenGLAPI.glDeleteLists((uint)b, 1);
 			}
+			OpenGLAPI.glDeleteLists(43u, 1);
+			OpenGLAPI.glDeleteLists(45u, 1);
 			OpenGLAPI.glDeleteLists(46u, 1);
 			OpenGLAPI.glDeleteLists(120u, 1);
 			OpenGLAPI.glDeleteLists(121u, 1);
@@ -483,6 +491,8 @@ namespace MiraTo.D3Viewer.Core
 		}
 		private void CreateLookupTables()
 		{
+			this.m_xTable = new double[this.m_data.ModelData.ImageWidth];
+			this.m_yTable = new double[this.m_data.ModelData.ImageHeight];
 			for (int i = 0; i < this.m_data.ModelData.ImageWidth; i++) {
 				double num = (double)i / (double)this.m_data.ModelData.ImageWidth;
 				double num2 = (D3ViewerConstants.ModelXMax - D3ViewerConstants.ModelXMin) * num;
@@ -514,11 +524,13 @@ namespace MiraTo.D3Viewer.Core
 		
 		private void Data_Change(object sender, EventArgs e)
 		{
-			this.SetupRatio();
-			this.CreateLookupTables();
-			this.Setup(this.m_size);
-			this.MakeSurfaceDib();
-			this.SetupTexture();
+			if (this.m_hglRenderingContext != null) {
+				this.SetupRatio();
+				this.CreateLookupTables();
+				this.Setup(this.m_size);
+				this.MakeSurfaceDib();
+				this.SetupTexture();
+			}
 		}
 		private void ModelData_Change(object sender, D3ViewerModelDataChangedEventArgs e)
 		{

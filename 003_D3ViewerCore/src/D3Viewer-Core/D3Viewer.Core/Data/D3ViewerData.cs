@@ -436,7 +436,7 @@ namespace MiraTo.D3Viewer.Core
                         int num4 = this.m_modelData.ImageHeight * j / dib.Height;
                         byte num5 = (byte)this.m_modelData.DibBrightness.GetPixel(num3, num4, Dib.Plane.R);
                         num5 = (byte)Math.Min((int)num5, num2);
-                        double num6 = (double)((byte)Math.Max((int)num5, num) - num) / (double)(num2 - num);
+                        double num6 = (double)((byte)Math.Max((int)num5, num) - num) / (double)Math.Max(num2 - num, 1);
                         Color color = array[(int)(num6 * (double)255)];
                         byte* pixel = ptr + 3 * (dib.Width * (dib.Height - j - 1) + k);
                         pixel[0] = color.R;

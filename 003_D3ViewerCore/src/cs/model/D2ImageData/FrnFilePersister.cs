@@ -241,13 +241,21 @@ namespace MiraTo.D3Viewer.Core
             int diff = -width;
 
             byte* dst = (byte*)dib.DibBits.ToPointer();
-            for (byte* column = dst + ((height - 1) * width);
-                0 < height; --height, column += diff)
+            try
             {
-                for (int r = 0; r < width; ++r)
+                for (byte* column = dst + ((height - 1) * width);
+                    0 < height; --height, column += diff)
                 {
-                    *(column + r) = br.ReadByte();
+                    for (int r = 0; r < width; ++r)
+                    {
+                        *(column + r) = br.ReadByte();
+                    }
                 }
+            }
+            catch
+            {
+                dib.Dispose();
+                throw;
             }
 
             return dib;
@@ -269,13 +277,21 @@ namespace MiraTo.D3Viewer.Core
             int diff = -width;
 
             ushort* dst = (ushort*)dib.DibBits.ToPointer();
-            for (ushort* column = dst + ((height - 1) * width);
-                0 < height; --height, column += diff)
+            try
             {
-                for (int c = 0; c < width; ++c)
+                for (ushort* column = dst + ((height - 1) * width);
+                    0 < height; --height, column += diff)
                 {
-                    *(column + c) = br.ReadUInt16();
+                    for (int c = 0; c < width; ++c)
+                    {
+                        *(column + c) = br.ReadUInt16();
+                    }
                 }
+            }
+            catch
+            {
+                dib.Dispose();
+                throw;
             }
 
             return dib;

@@ -162,8 +162,13 @@ namespace MiraTo.D3Viewer.Core
             byte* stripBuffer = buffer;
             for (int i = 0; i < strip; ++i)
             {
-                Module1.TIFFReadEncodedStrip(image,
-                    (uint)i, (void*)stripBuffer, size);
+                if (Module1.TIFFReadEncodedStrip(image,
+                    (uint)i, (void*)stripBuffer, size) < 0)
+                {
+                    Module1.GlobalUnlock(ptr);
+                    Module1.GlobalFree(ptr);
+                    throw new FormatException();
+                }
                 stripBuffer += size;
             }
 

@@ -202,7 +202,7 @@ namespace MiraTo.D3Viewer.Core
         public double GetDouble(string section, string key)
         {
             return Convert.ToDouble(
-                ((Hashtable)descriptionTable[section])[key]);
+                ((Hashtable)descriptionTable[section])[key], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public string GetString(string section, string key)

@@ -1269,6 +1269,12 @@ namespace MiraTo.D3Viewer.Core
 			tmp.m_bD3DispZLock = m_bD3DispZLock;							//高さ倍率の固定
 			tmp.m_bD3DispScaleLine = m_bD3DispScaleLine;						//スケールライン表示
 			tmp.m_bD3DispArrow = m_bD3DispArrow;								//矢印表示
+			tmp.m_bD3DispAxes = m_bD3DispAxes;								//軸をひく
+			tmp.m_bD3AxesHideText = m_bD3AxesHideText;						//軸の数値を表示する
+			tmp.m_axesNumberAutoMove = m_axesNumberAutoMove;					//軸の数値を自動で切り替える
+			tmp.m_graduationXDivide = m_graduationXDivide;					//左軸の分割数
+			tmp.m_graduationYDivide = m_graduationYDivide;					//底軸の分割数
+			tmp.m_graduationZDivide = m_graduationZDivide;					//高さ軸の分割数
 			tmp.m_bD3RatioZLock = m_bD3RatioZLock;							//３Ｄ一括固定表示倍率拡大率固定
 			tmp.m_dD3RatioZ = m_dD3RatioZ;								//３Ｄ一括固定表示倍率
 			tmp.m_bD3RatioZOptionLock = m_bD3RatioZOptionLock;				//軸の数値を表示する。
@@ -1290,10 +1296,12 @@ namespace MiraTo.D3Viewer.Core
 			tmp.m_enmD2DispMode = m_enmD2DispMode;
 			tmp.m_clrBackgroundColor = m_clrBackgroundColor;					//３Ｄ画像背景色
 			tmp.m_clrD2BackgroundColor = m_clrD2BackgroundColor;				//画像データ背景色
+			tmp.m_d2Visible = m_d2Visible;
 
 			tmp.m_dGraphRatioZ = m_dGraphRatioZ;				//グラフ表示のＺ方向表示倍率
 			tmp.m_bGraphRatioZOptionLock = m_bGraphRatioZOptionLock;			//グラフ表示のＺ方向表示の拡大率固定
 			tmp.m_dGraphRatioZOption = m_dGraphRatioZOption;				// 拡大率
+			tmp.m_scaleColor = m_scaleColor;
 
 			tmp.m_iProfileRangeMode = m_iProfileRangeMode;						//プロファイル抽出範囲モード
 			tmp.m_iAnalysisMultiLine = m_iAnalysisMultiLine;						//多重ライン回転数
@@ -1304,6 +1312,7 @@ namespace MiraTo.D3Viewer.Core
 			{
 				tmp.m_pseudoPalette = (Color[])m_pseudoPalette.Clone();	// 3D疑似カラー
 			}
+			tmp.m_d2PseudoColor = m_d2PseudoColor;
 			if (m_d2PseudoPalette != null)
 			{
 				tmp.m_d2PseudoPalette = (Color[])m_d2PseudoPalette.Clone();
@@ -1331,6 +1340,11 @@ namespace MiraTo.D3Viewer.Core
 			tmp.m_meshDivideCountY = m_meshDivideCountY;	// y軸方向分割数
 			tmp.m_meshEnable = m_meshEnable;	// 表示するかどうか
 
+			// 断面プロファイル
+			tmp.m_sectionProfileRoi = m_sectionProfileRoi;
+			tmp.m_showSectionProfile = m_showSectionProfile;
+			tmp.m_sectionProfileColor = m_sectionProfileColor;
+
 			// ライト
 			tmp.m_lightData = (D3ViewerLightData)m_lightData.Clone();
 			tmp.m_lightData.Change += new EventHandler(tmp.FieldChanged);
@@ -1350,6 +1364,11 @@ namespace MiraTo.D3Viewer.Core
 			// 輝度クリッピング
 			tmp.m_brightnessClippingData = (D3ViewerBrightnessClippingData)m_brightnessClippingData.Clone();
 			tmp.m_brightnessClippingData.Change += new EventHandler(tmp.FieldChanged);
+
+			// カラーガイド
+			tmp.m_colorGuideStyle = m_colorGuideStyle;
+			tmp.m_d2ColorGuideLocation = m_d2ColorGuideLocation;
+			tmp.m_d2ColorGuideSize = m_d2ColorGuideSize;
 
 			// 3D画像上の文字のフォント
 			if (m_font != null)

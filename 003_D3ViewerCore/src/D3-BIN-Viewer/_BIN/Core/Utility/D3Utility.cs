@@ -251,7 +251,7 @@ namespace MiraTo.D3Viewer.Core.Utility
 					max = Math.Max(max, (int)(*(pSrc + i)));
 				}
 
-				double coeff = 65535 / (double)(max - min);
+				double coeff = (max == min) ? 0 : 65535 / (double)(max - min);
 
 				int idx = 0;
 				for (int i2 = n; idx < i2; idx++)
@@ -289,7 +289,7 @@ namespace MiraTo.D3Viewer.Core.Utility
 					max = Math.Max(max, (int)(*(pSrc2 + i)));
 				}
 
-				double coeff = 255 / (double)(max - min);
+				double coeff = (max == min) ? 0 : 255 / (double)(max - min);
 
 				int idx = 0;
 				for (int i2 = n; idx < i2; idx++)

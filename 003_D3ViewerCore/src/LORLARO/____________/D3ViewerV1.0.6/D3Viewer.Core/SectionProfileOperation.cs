@@ -125,6 +125,7 @@ namespace MiraTo.D3Viewer.Core
 			// コンテキストを追加します。
 			m_d2Control.ContextMenu = m_menu;
 
+			m_data = m_d2Control.D3ViewerData;
 			m_dragging = false;
 			
 			m_guideRoi = LineRoi.Empty;

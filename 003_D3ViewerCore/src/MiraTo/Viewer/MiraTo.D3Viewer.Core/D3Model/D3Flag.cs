@@ -120,6 +120,7 @@ namespace MiraTo.D3Viewer.Core.D3Model
 			set 
 			{
 				m_font = value;
+				MakeDib();
 			}
 		}
 

@@ -132,8 +132,10 @@ namespace MiraTo.D3Viewer.Core.D3Model
 				MiraTo.D2Model.Roi.Point3D start= d3ViewOpenGL.Vertices.GetInterpolatedVertex(m_x, m_y);
 				if (start.IsEmpty)
 				{
+					m_renderer.EnableStrictColorLight(false);
 					return;
 				}
+				start.Z *= d3ViewOpenGL.DisplayRatioZ;
 				MiraTo.D2Model.Roi.Point3D end= new MiraTo.D2Model.Roi.Point3D(start.X, start.Y, start.Z + m_lineLength);
 
 				// 陰線消去は法線ベクトルの向きを考える必要がある。
@@ -189,6 +191,7 @@ namespace MiraTo.D3Viewer.Core.D3Model
 				{
 					GL.End();
 				}
+				m_renderer.EnableStrictColorLight(false);
 			}
 		}
 

@@ -196,6 +196,8 @@ namespace MiraTo.D3Viewer.Core
 			this.m_iSections[iIndex] = iSection;
 			this.m_iXAxis[iIndex] = iX;
 			this.m_iYAxis[iIndex] = iY;
+			this.m_iMax = int.MinValue;
+			this.m_iMin = int.MaxValue;
 		}
 
 		internal	void	Reverse()
