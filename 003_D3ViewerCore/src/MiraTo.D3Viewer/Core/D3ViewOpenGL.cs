@@ -46,8 +46,6 @@ namespace MiraTo.D3Viewer.Core
 			this.m_frontModels = new D3ModelManager();
 			this.m_backModels = new D3ModelManager();
 			this.SetupRatio();
-			this.m_xTable = new double[this.m_data.ModelData.ImageWidth];
-			this.m_yTable = new double[this.m_data.ModelData.ImageHeight];
 			this.m_zTable = new double[65536];
 			this.CreateLookupTables();
 			this.m_data.Change += new System.EventHandler(this.Data_Change);
@@ -95,8 +93,6 @@ namespace MiraTo.D3Viewer.Core
 			this.m_hDC = hDC;
 			this.m_flags = flags;
 			this.SetupRatio();
-			this.m_xTable = new double[this.m_data.ModelData.ImageWidth];
-			this.m_yTable = new double[this.m_data.ModelData.ImageHeight];
 			this.m_zTable = new double[65536];
 			this.CreateLookupTables();
 			this.Setup(size);
