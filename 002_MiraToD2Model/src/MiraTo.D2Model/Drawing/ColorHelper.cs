@@ -15,7 +15,7 @@ namespace MiraTo.D2Model.Drawing
 		/// <returns>R</returns>
 		public static byte GetR(int ARGB)
 		{
-			return LoByte((byte) LoWord(ARGB));
+			return LoByte(LoWord(ARGB));
 		}
 		/// <summary>
 		/// ARGB位置にある整数値から緑色の値を取り出す
@@ -33,7 +33,7 @@ namespace MiraTo.D2Model.Drawing
 		/// <returns>B</returns>
 		public static byte GetB(int ARGB)
 		{
-			return LoByte((byte) HiWord(ARGB));
+			return LoByte(HiWord(ARGB));
 		}
 		/// <summary>
 		/// ARGB位置にある整数値から透明度の値を取り出す

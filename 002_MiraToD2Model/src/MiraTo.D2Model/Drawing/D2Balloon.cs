@@ -236,10 +236,10 @@ namespace MiraTo.D2Model.Drawing
 				}
 				else if (bIncludeX && !bIncludeY)
 				{
-					float fYDiv = rectBox.Width / DivWidth;
+					float fXDiv = rectBox.Width / DivWidth;
 					float x = (rectBox.Left + rectBox.Right) / 2f;
-					float x1 = x - fYDiv;
-					float x2 = x + fYDiv;
+					float x1 = x - fXDiv;
+					float x2 = x + fXDiv;
 					//      │  ○
 					//   ┏━┷━┓
 					//   ┃    ┃
