@@ -331,7 +331,6 @@ namespace MiraTo.D3Viewer.Wellatec.Command
 				}
 				myImage.Dispose();
 				
-				CommandInvoker invoker_ = (CommandInvoker)invoker;
 				MainForm form = (MainForm)receiver;
 				D3ViewerData data = form.D3ViewerControl.D3ViewerData;
 				if (data != null)
@@ -552,7 +551,6 @@ namespace MiraTo.D3Viewer.Wellatec.Command
 				}
 				myImage.Dispose();
 				
-				CommandInvoker invoker_ = (CommandInvoker)invoker;
 				MainForm form = (MainForm)receiver;
 				D3ViewerData data = form.D3ViewerControl.D3ViewerData;
 				if (data != null)

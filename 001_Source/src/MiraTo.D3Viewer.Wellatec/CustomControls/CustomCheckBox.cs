@@ -93,7 +93,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 		{
 			if ((mevent.Button & MouseButtons.Left) == MouseButtons.Left)
 			{
-				mouseStatus &= (ButtonMouseStatuses)(~ButtonMouseStatuses.ButtonDown);
+				mouseStatus &= ~ButtonMouseStatuses.ButtonDown;
 			}
 			base.OnMouseUp(mevent);
 		}
@@ -106,7 +106,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 
 		protected override void OnMouseLeave(EventArgs eventargs)
 		{
-			mouseStatus &= (ButtonMouseStatuses)(~ButtonMouseStatuses.Over);
+			mouseStatus &= ~ButtonMouseStatuses.Over;
 			base.OnMouseLeave(eventargs);
 		}
 

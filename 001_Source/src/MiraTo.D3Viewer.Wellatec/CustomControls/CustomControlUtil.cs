@@ -21,9 +21,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 		/// <returns>Imageオブジェクト（取得できない場合はnull）</returns>
 		public static Image GetControlImage(string fileName)
 		{
-			Bitmap img = null;
-
-			return img;
+			return null;
 		}
 
 		/// <summary>

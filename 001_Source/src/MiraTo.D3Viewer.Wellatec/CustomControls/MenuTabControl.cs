@@ -66,7 +66,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 		}
 		#endregion
 
-		#region IMenuFormBackgroundImageProvide メンバー
+		#region IBackgroundImageContainer メンバー
 		[Browsable(false)]
 		public Image GetBackgroundImage()
 		{
@@ -175,7 +175,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
-			int oldMousorOverPage = this.mouseOverPage;
+			int oldMouseOverPage = this.mouseOverPage;
 			this.mouseOverPage = -1;
 			for(int i = 0; i < this.TabPages.Count; ++i)
 			{
@@ -188,7 +188,7 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 
 			base.OnMouseMove(e);
 
-			if(this.mouseOverPage != oldMousorOverPage)
+			if(this.mouseOverPage != oldMouseOverPage)
 			{
 				this.Invalidate();
 				this.Update();
@@ -197,12 +197,12 @@ namespace MiraTo.D3Viewer.Wellatec.CustomControls
 
 		protected override void OnMouseLeave(EventArgs e)
 		{
-			int oldMousorOverPage = this.mouseOverPage;
+			int oldMouseOverPage = this.mouseOverPage;
 			this.mouseOverPage = -1;
 
 			base.OnMouseLeave(e);
 
-			if(this.mouseOverPage != oldMousorOverPage)
+			if(this.mouseOverPage != oldMouseOverPage)
 			{
 				this.Invalidate();
 				this.Update();
