@@ -726,7 +726,7 @@ internal partial class Module1 {
             return num4;
         }
 
-        internal static unsafe Color ze(PseudoColors mode, double height) {
+        internal static unsafe Color GetPseudoColor(PseudoColors mode, double height) {
             double r, g, b;
             height = System.Math.Max(0.0, System.Math.Min(1.0, height));
             r = g = b = 0;

@@ -135,10 +135,8 @@ namespace MiraTo.D3Viewer.Core
             }
             this.m_data = data;
             if (data != null) {
-                Bitmap bitmap;
-                Bitmap current2DImage = data.Current2DImage;
-                this.m_pOrgImage = bitmap = current2DImage;
-                this.m_pPictureBox.Image = (Image) bitmap;
+                this.m_pOrgImage = data.Current2DImage;
+                this.m_pPictureBox.Image = this.m_pOrgImage;
                 this.SetAutoScrollMinSize();
                 this.SetSizePictureBox();
                 this.m_data.Change += new EventHandler(this.Data_Change);
@@ -151,8 +149,7 @@ namespace MiraTo.D3Viewer.Core
                     this.AdjustFitRate();
                 }
                 this.Invalidate();
-                EventArgs e = EventArgs.Empty;
-                this.raise_ChangedData(this, e);
+                this.raise_ChangedData(this, EventArgs.Empty);
             }
         }
 
@@ -180,16 +177,14 @@ namespace MiraTo.D3Viewer.Core
             if (this.m_data == null) {
                 throw new InvalidOperationException();
             }
-            Image image = null;
-            image = new Bitmap(size.Width, size.Height);
+            Image image = new Bitmap(size.Width, size.Height);
             Graphics g = Graphics.FromImage(image);
             try {
-                g.DrawImage((Image) this.m_data.Current2DImage, 0, 0, size.Width, size.Height);
-                float scaleX = ((float) size.Width) / ((float) this.m_data.ModelData.ImageWidth);
-                float scaleY = ((float) size.Height) / ((float) this.m_data.ModelData.ImageHeight);
+                g.DrawImage(this.m_data.Current2DImage, 0, 0, size.Width, size.Height);
+                float scaleX = ((float) size.Width) / this.m_data.ModelData.ImageWidth;
+                float scaleY = ((float) size.Height) / this.m_data.ModelData.ImageHeight;
                 g.ScaleTransform(scaleX, scaleY);
-                Point location = new Point(0, 0);
-                Rectangle clipRect = new Rectangle(location, size);
+                Rectangle clipRect = new Rectangle(new Point(0, 0), size);
                 this.D2ModelManager.Draw(g, clipRect);
                 g.Flush();
             }
@@ -202,23 +197,20 @@ namespace MiraTo.D3Viewer.Core
         }
 
         public Image GetImage() {
-            Size imageSize = this.m_pPictureBox.Size;
-            return this.GetImage(imageSize);
+            return this.GetImage(this.m_pPictureBox.Size);
         }
 
         public Point ModelToScreen(Point point) => 
-            new CoordinateScaleConverter(0.0, (double) this.m_data.ModelData.ImageWidth, 0.0, (double) this.m_data.ModelData.ImageHeight, 0.0, (double) this.m_imageSize.Width, 0.0, (double) this.m_imageSize.Height).Convert(point);
+            new CoordinateScaleConverter(0.0, this.m_data.ModelData.ImageWidth, 0.0, this.m_data.ModelData.ImageHeight, 0.0, this.m_imageSize.Width, 0.0, this.m_imageSize.Height).Convert(point);
 
         public LineRoi ScreenToModel(LineRoi roi) {
-            Point point = roi.End;
-            Point endPoint = this.ScreenToModel(point);
-            point = roi.Start;
-            Point startPoint = this.ScreenToModel(point);
+            Point endPoint = this.ScreenToModel(roi.End);
+            Point startPoint = this.ScreenToModel(roi.Start);
             return new LineRoi(startPoint, endPoint);
         }
 
         public Point ScreenToModel(Point point) => 
-            new CoordinateScaleConverter(0.0, (double) this.m_imageSize.Width, 0.0, (double) this.m_imageSize.Height, 0.0, (double) this.m_data.ModelData.ImageWidth, 0.0, (double) this.m_data.ModelData.ImageHeight).Convert(point);
+            new CoordinateScaleConverter(0.0, this.m_imageSize.Width, 0.0, this.m_imageSize.Height, 0.0, this.m_data.ModelData.ImageWidth, 0.0, this.m_data.ModelData.ImageHeight).Convert(point);
 
         public void AdjustFitRate() {
             try {
@@ -227,18 +219,14 @@ namespace MiraTo.D3Viewer.Core
                 if (mData != null) {
                     Size imageSize = mData.ModelData.ImageSize;
                     Size displaySize = this.Size;
-                    double width = imageSize.Width;
-                    double imageAspect = width / ((double) imageSize.Height);
-                    float displayWidth = displaySize.Width;
-                    double displayAspect = displayWidth / ((double) displaySize.Height);
+                    double imageAspect = ((double) imageSize.Width) / imageSize.Height;
+                    double displayAspect = ((double) displaySize.Width) / displaySize.Height;
                     rate = 1.0;
                     if (imageAspect > displayAspect) {
-                        float fitWidth = displaySize.Width;
-                        rate = ((double) fitWidth) / ((double) imageSize.Width);
+                        rate = ((double) displaySize.Width) / imageSize.Width;
                     }
                     else {
-                        float fitHeight = displaySize.Height;
-                        rate = ((double) fitHeight) / ((double) imageSize.Height);
+                        rate = ((double) displaySize.Height) / imageSize.Height;
                     }
                     this.m_dMagnification = rate;
                     this.SetAutoScroll();
@@ -256,8 +244,8 @@ namespace MiraTo.D3Viewer.Core
                 int clipWidth;
                 int clipHeight;
                 Graphics graphics = pe.Graphics;
-                float scaleX = ((float) this.m_imageSize.Width) / ((float) this.m_data.ModelData.ImageWidth);
-                float scaleY = ((float) this.m_imageSize.Height) / ((float) this.m_data.ModelData.ImageHeight);
+                float scaleX = ((float) this.m_imageSize.Width) / this.m_data.ModelData.ImageWidth;
+                float scaleY = ((float) this.m_imageSize.Height) / this.m_data.ModelData.ImageHeight;
                 graphics.ScaleTransform(scaleX, scaleY);
                 Rectangle clientRectangle = this.ClientRectangle;
                 Rectangle imageBounds = new Rectangle(this.m_pPictureBox.Location, this.m_pPictureBox.Size);
@@ -310,8 +298,7 @@ namespace MiraTo.D3Viewer.Core
         }
 
         protected override void OnMouseWheel(MouseEventArgs e) {
-            Point autoScrollPosition = this.AutoScrollPosition;
-            this.m_autoScrollPositionBeforeWheel = autoScrollPosition;
+            this.m_autoScrollPositionBeforeWheel = this.AutoScrollPosition;
             base.OnMouseWheel(e);
         }
 
@@ -345,8 +332,7 @@ namespace MiraTo.D3Viewer.Core
         private void SetAutoScrollMinSize() {
             if (base.AutoScroll) {
                 if (this.m_pPictureBox.Image == null) {
-                    Size clientSize = base.ClientSize;
-                    this.AutoScrollMinSize = clientSize;
+                    this.AutoScrollMinSize = base.ClientSize;
                 }
                 else {
                     this.AutoScrollMinSize = this.m_imageSize;
@@ -356,20 +342,16 @@ namespace MiraTo.D3Viewer.Core
 
         private void SetSizePictureBox() {
             if (base.AutoScroll) {
-                Point point = new Point(0, 0);
-                this.AutoScrollPosition = point;
+                this.AutoScrollPosition = new Point(0, 0);
             }
             if (this.m_pPictureBox.Image == null) {
-                Point location = new Point(0, 0);
-                this.m_pPictureBox.Location = location;
+                this.m_pPictureBox.Location = new Point(0, 0);
                 this.m_pPictureBox.Size = base.ClientSize;
             }
             else {
-                Size displayImageSize = this.GetDisplayImageSize();
-                this.m_pPictureBox.Size = displayImageSize;
+                this.m_pPictureBox.Size = this.GetDisplayImageSize();
             }
-            EventArgs e = EventArgs.Empty;
-            this.raise_ChagnedImageSize(this, e);
+            this.raise_ChagnedImageSize(this, EventArgs.Empty);
         }
 
         private void LocatePictureBox() {
@@ -382,25 +364,24 @@ namespace MiraTo.D3Viewer.Core
         }
 
         private void PictureBoxMouseDown(object pSender, MouseEventArgs args) {
-            this.OnMouseDown(this.PictureBoxTo(args));
+            this.OnMouseDown(this.PictureBoxToControl(args));
         }
 
         private void PictureBoxMouseUp(object pSender, MouseEventArgs args) {
-            this.OnMouseUp(this.PictureBoxTo(args));
+            this.OnMouseUp(this.PictureBoxToControl(args));
         }
 
         private void PictureBoxMouseMove(object pSender, MouseEventArgs args) {
-            this.OnMouseMove(this.PictureBoxTo(args));
+            this.OnMouseMove(this.PictureBoxToControl(args));
         }
 
         private void PictureBoxMouseWheel(object pSender, MouseEventArgs args) {
-            this.OnMouseWheel(this.PictureBoxTo(args));
+            this.OnMouseWheel(this.PictureBoxToControl(args));
         }
 
-        private MouseEventArgs PictureBoxTo(MouseEventArgs args) {
-            Point location = this.m_pPictureBox.Location;
+        private MouseEventArgs PictureBoxToControl(MouseEventArgs args) {
             Point origin = this.m_pPictureBox.Location;
-            return new MouseEventArgs(args.Button, args.Clicks, args.X + origin.X, args.Y + location.Y, args.Delta);
+            return new MouseEventArgs(args.Button, args.Clicks, args.X + origin.X, args.Y + origin.Y, args.Delta);
         }
 
         private void InitializeComponent() {

@@ -198,8 +198,8 @@ namespace MiraTo.D3Viewer.Core
 			m_pseudoColor = D3ViewerConstants.DefaultPseudoColor;
 			m_d2PseudoColor = D3ViewerConstants.DefaultPseudoColor;
 
-			m_divideCountX = 100;
-			m_divideCountY = 100;
+			m_divideCountX = D3ViewerConstants.DefaultDivideCount;
+			m_divideCountY = D3ViewerConstants.DefaultDivideCount;
 
 			m_enablePerspective = true;
 

@@ -483,7 +483,7 @@ namespace MiraTo.D3Viewer.Core
 
         private void application_Idle(object sender, EventArgs e)
         {
-            if (Environment.TickCount < m_renderTime + 500)
+            if (Environment.TickCount < m_renderTime + D3ViewerConstants.D2ModelDrawingTime)
             {
                 DrawD2Model();
             }

@@ -253,7 +253,7 @@ namespace MiraTo.D3Viewer.Core
                 int num = (int)((double)(this.m_applicationData.PseudoPalette.Length - 1) * height);
                 return this.m_applicationData.PseudoPalette[num];
             }
-            return Module1.ze(this.m_applicationData.PseudoColor, height);
+            return Module1.GetPseudoColor(this.m_applicationData.PseudoColor, height);
         }
 
         public Color GetColor(int height)
@@ -268,7 +268,7 @@ namespace MiraTo.D3Viewer.Core
                 int num = (int)((double)(this.m_applicationData.D2PseudoPalette.Length - 1) * height);
                 return this.m_applicationData.D2PseudoPalette[num];
             }
-            return Module1.ze(this.m_applicationData.D2PseudoColor, height);
+            return Module1.GetPseudoColor(this.m_applicationData.D2PseudoColor, height);
         }
 
         public bool IsNeedsCreateD2Image(D3ViewerApplicationChangedData changedData)
