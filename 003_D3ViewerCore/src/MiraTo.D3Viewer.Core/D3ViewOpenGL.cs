@@ -129,58 +129,58 @@ namespace MiraTo.D3Viewer.Core
 			x = this.m_ratioX * x;
 			y = this.m_ratioY * y;
 			z = this.m_ratioZ * z;
-			double num, num2, num3, num4, num5, num7;
+			double otherX, sinWidth, minusZ, plusZ, cornerX, cosWidth;
 			double arrowWidth = D3ViewerConstants.ArrowWidth;
-			num7 = System.Math.Cos(2.0943951023931953) * D3ViewerConstants.ArrowWidth;
-			num2 = System.Math.Sin(2.0943951023931953) * D3ViewerConstants.ArrowWidth;
+			cosWidth = System.Math.Cos(2.0943951023931953) * D3ViewerConstants.ArrowWidth;
+			sinWidth = System.Math.Sin(2.0943951023931953) * D3ViewerConstants.ArrowWidth;
 			OpenGLAPI.glBegin(4u);
 			try {
 				OpenGLAPI.glColor3d(1, 1, 1);
 				switch (axis) {
 					case Axis.X:
 						OpenGLAPI.glVertex3d(D3ViewerConstants.ArrowLength + x, y, z);
-						double num10 = arrowWidth + y;
-						OpenGLAPI.glVertex3d(x, num10, z);
-						num4 = num2 + z;
-						double num11 = num7 + y;
-						OpenGLAPI.glVertex3d(x, num11, num4);
+						double cornerY = arrowWidth + y;
+						OpenGLAPI.glVertex3d(x, cornerY, z);
+						plusZ = sinWidth + z;
+						double otherY = cosWidth + y;
+						OpenGLAPI.glVertex3d(x, otherY, plusZ);
 						OpenGLAPI.glVertex3d(D3ViewerConstants.ArrowLength + x, y, z);
-						OpenGLAPI.glVertex3d(x, num10, z);
-						num3 = z - num2;
-						OpenGLAPI.glVertex3d(x, num11, num3);
+						OpenGLAPI.glVertex3d(x, cornerY, z);
+						minusZ = z - sinWidth;
+						OpenGLAPI.glVertex3d(x, otherY, minusZ);
 						OpenGLAPI.glVertex3d(D3ViewerConstants.ArrowLength + x, y, z);
-						OpenGLAPI.glVertex3d(x, num11, num4);
-						OpenGLAPI.glVertex3d(x, num11, num3);
+						OpenGLAPI.glVertex3d(x, otherY, plusZ);
+						OpenGLAPI.glVertex3d(x, otherY, minusZ);
 						break;
 					case Axis.Y:
 						OpenGLAPI.glVertex3d(x, D3ViewerConstants.ArrowLength + y, z);
-						num5 = arrowWidth + x;
-						OpenGLAPI.glVertex3d(num5, y, z);
-						num4 = num2 + z;
-						num = num7 + x;
-						OpenGLAPI.glVertex3d(num, y, num4);
+						cornerX = arrowWidth + x;
+						OpenGLAPI.glVertex3d(cornerX, y, z);
+						plusZ = sinWidth + z;
+						otherX = cosWidth + x;
+						OpenGLAPI.glVertex3d(otherX, y, plusZ);
 						OpenGLAPI.glVertex3d(x, D3ViewerConstants.ArrowLength + y, z);
-						OpenGLAPI.glVertex3d(num5, y, z);
-						num3 = z - num2;
-						OpenGLAPI.glVertex3d(num, y, num3);
+						OpenGLAPI.glVertex3d(cornerX, y, z);
+						minusZ = z - sinWidth;
+						OpenGLAPI.glVertex3d(otherX, y, minusZ);
 						OpenGLAPI.glVertex3d(x, D3ViewerConstants.ArrowLength + y, z);
-						OpenGLAPI.glVertex3d(num, y, num4);
-						OpenGLAPI.glVertex3d(num, y, num3);
+						OpenGLAPI.glVertex3d(otherX, y, plusZ);
+						OpenGLAPI.glVertex3d(otherX, y, minusZ);
 						break;
 					case Axis.Z:
 						OpenGLAPI.glVertex3d(x, y, D3ViewerConstants.ArrowLength + z);
-						num5 = arrowWidth + x;
-						OpenGLAPI.glVertex3d(num5, y, z);
-						double num8 = num2 + y;
-						num = num7 + x;
-						OpenGLAPI.glVertex3d(num, num8, z);
+						cornerX = arrowWidth + x;
+						OpenGLAPI.glVertex3d(cornerX, y, z);
+						double plusY = sinWidth + y;
+						otherX = cosWidth + x;
+						OpenGLAPI.glVertex3d(otherX, plusY, z);
 						OpenGLAPI.glVertex3d(x, y, D3ViewerConstants.ArrowLength + z);
-						OpenGLAPI.glVertex3d(num5, y, z);
-						double num9 = y - num2;
-						OpenGLAPI.glVertex3d(num, num9, z);
+						OpenGLAPI.glVertex3d(cornerX, y, z);
+						double minusY = y - sinWidth;
+						OpenGLAPI.glVertex3d(otherX, minusY, z);
 						OpenGLAPI.glVertex3d(x, y, D3ViewerConstants.ArrowLength + z);
-						OpenGLAPI.glVertex3d(num, num8, z);
-						OpenGLAPI.glVertex3d(num, num9, z);
+						OpenGLAPI.glVertex3d(otherX, plusY, z);
+						OpenGLAPI.glVertex3d(otherX, minusY, z);
 						break;
 				}
 			} finally {
@@ -190,29 +190,29 @@ namespace MiraTo.D3Viewer.Core
 		public void DrawString(double x, double y, double z, double offsetZ, string text)
 		{
 			OpenGLAPI.glRasterPos3d(this.m_ratioX * x, this.m_ratioY * y, this.m_ratioZ * z + offsetZ);
-			int num = 0;
-			if (num < text.Length) {
+			int i = 0;
+			if (i < text.Length) {
 				do {
-					OpenGLAPI.glCallList((uint)text[num]);
-					num++;
-				} while (num < text.Length);
+					OpenGLAPI.glCallList((uint)text[i]);
+					i++;
+				} while (i < text.Length);
 			}
 		}
 		public void DrawString(double x, double y, double z, string text)
 		{
 			OpenGLAPI.glRasterPos3d(this.m_ratioX * x, this.m_ratioY * y, this.m_ratioZ * z);
-			int num = 0;
-			if (num < text.Length) {
+			int i = 0;
+			if (i < text.Length) {
 				do {
-					OpenGLAPI.glCallList((uint)text[num]);
-					num++;
-				} while (num < text.Length);
+					OpenGLAPI.glCallList((uint)text[i]);
+					i++;
+				} while (i < text.Length);
 			}
 		}
 		
 		public virtual void SetMaterialColor(System.Drawing.Color color)
 		{
-			OpenGLAPI.glColor3ub((byte)color.R, (byte)color.G, (byte)color.B);
+			OpenGLAPI.glColor3ub(color.R, color.G, color.B);
 		}
 		
 		public virtual void SelectTexture(RenderingTextureType type)
@@ -286,15 +286,15 @@ namespace MiraTo.D3Viewer.Core
 			x = x / this.m_ratioX;
 			y = y / this.m_ratioY;
 			z = z / this.m_ratioZ;
-			double imageWidth = (double)this.m_data.ModelData.ImageWidth;
-			double num = x - D3ViewerConstants.ModelXMin;
-			int num2 = (int)(num / (D3ViewerConstants.ModelXMax - D3ViewerConstants.ModelXMin) * imageWidth);
-			double imageHeight = (double)this.m_data.ModelData.ImageHeight;
-			double num3 = y - D3ViewerConstants.ModelYMax;
-			int num4 = (int)(num3 / (D3ViewerConstants.ModelYMin - D3ViewerConstants.ModelYMax) * imageHeight);
-			double num5 = z - D3ViewerConstants.ModelZMin;
-			int num6 = (int)(num5 / (D3ViewerConstants.ModelZMax - D3ViewerConstants.ModelZMin) * 65535);
-			return new Point3(num2, num4, num6);
+			double imageWidth = this.m_data.ModelData.ImageWidth;
+			double offsetX = x - D3ViewerConstants.ModelXMin;
+			int modelX = (int)(offsetX / (D3ViewerConstants.ModelXMax - D3ViewerConstants.ModelXMin) * imageWidth);
+			double imageHeight = this.m_data.ModelData.ImageHeight;
+			double offsetY = y - D3ViewerConstants.ModelYMax;
+			int modelY = (int)(offsetY / (D3ViewerConstants.ModelYMin - D3ViewerConstants.ModelYMax) * imageHeight);
+			double offsetZ = z - D3ViewerConstants.ModelZMin;
+			int modelZ = (int)(offsetZ / (D3ViewerConstants.ModelZMax - D3ViewerConstants.ModelZMin) * 65535);
+			return new Point3(modelX, modelY, modelZ);
 		}
 		
 		public void OptimizeAxisRange(double* pX, double* pY, double* pZ)
@@ -352,25 +352,25 @@ namespace MiraTo.D3Viewer.Core
 			string calibrationUnit = this.m_data.ModelData.CalibrationUnit;
 			if (calibrationUnit != null) {
 				int length = calibrationUnit.Length;
-				int num = 0;
-				if (num < length) {
+				int i = 0;
+				if (i < length) {
 					do {
-						char c = calibrationUnit[num];
+						char c = calibrationUnit[i];
 						this.SetupFont(c);
-						num++;
-					} while (num < length);
+						i++;
+					} while (i < length);
 				}
 			}
 			string gCalibrationUnit = this.m_data.ModelData.GCalibrationUnit;
 			if (gCalibrationUnit != null) {
 				int length2 = gCalibrationUnit.Length;
-				int num2 = 0;
-				if (num2 < length2) {
+				int j = 0;
+				if (j < length2) {
 					do {
-						char c2 = gCalibrationUnit[num2];
+						char c2 = gCalibrationUnit[j];
 						this.SetupFont(c2);
-						num2++;
-					} while (num2 < length2);
+						j++;
+					} while (j < length2);
 				}
 			}
 		}
@@ -378,48 +378,48 @@ namespace MiraTo.D3Viewer.Core
 		{
 			if (str != null) {
 				int length = str.Length;
-				int num = 0;
+				int i = 0;
 				if (0 < length) {
 					do {
-						char ch = str[num];
+						char ch = str[i];
 						this.SetupFont(ch);
-						num++;
-					} while (num < length);
+						i++;
+					} while (i < length);
 				}
 			}
 		}
 		private void SetupFont([MarshalAs(UnmanagedType.U2)] char ch)
 		{
-			HFONT__* hFONT__ = (HFONT__*)0;
+			HFONT__* hFont = (HFONT__*)0;
 			IntPtr handle = IntPtr.Zero;
 			if (this.m_data.ApplicationData.Font != null) {
 				handle = this.m_data.ApplicationData.Font.ToHfont();
-				hFONT__ = (HFONT__*)handle.ToPointer();
-				hFONT__ = (HFONT__*)OpenGLAPI.SelectObject(this.m_hDC, hFONT__);
+				hFont = (HFONT__*)handle.ToPointer();
+				hFont = (HFONT__*)OpenGLAPI.SelectObject(this.m_hDC, hFont);
 			}
 			byte[] bytes = Encoding.Unicode.GetBytes(new string(new char[]
 			{
 				ch
 			}));
-			uint num = (uint)(bytes[1] * 256 + (int)bytes[0]);
-			OpenGLAPI.wglUseFontBitmapsW(this.m_hDC, num, 1u, (uint)ch);
+			uint code = (uint)(bytes[1] * 256 + (int)bytes[0]);
+			OpenGLAPI.wglUseFontBitmapsW(this.m_hDC, code, 1u, (uint)ch);
 			if (this.m_data.ApplicationData.Font != null) {
-				OpenGLAPI.SelectObject(this.m_hDC, hFONT__);
+				OpenGLAPI.SelectObject(this.m_hDC, hFont);
 				Module1.DeleteObject(handle.ToPointer());
 			}
 		}
 		private void SetupFont(sbyte ch)
 		{
-			HFONT__* hFONT__ = (HFONT__*)0;
+			HFONT__* hFont = (HFONT__*)0;
 			IntPtr handle = IntPtr.Zero;
 			if (this.m_data.ApplicationData.Font != null) {
 				handle = this.m_data.ApplicationData.Font.ToHfont();
-				hFONT__ = (HFONT__*)handle.ToPointer();
-				hFONT__ = (HFONT__*)OpenGLAPI.SelectObject(this.m_hDC, hFONT__);
+				hFont = (HFONT__*)handle.ToPointer();
+				hFont = (HFONT__*)OpenGLAPI.SelectObject(this.m_hDC, hFont);
 			}
 			OpenGLAPI.wglUseFontBitmapsA(this.m_hDC, (uint)ch, 1u, (uint)ch);
 			if (this.m_data.ApplicationData.Font != null) {
-				OpenGLAPI.SelectObject(this.m_hDC, hFONT__);
+				OpenGLAPI.SelectObject(this.m_hDC, hFont);
 				Module1.DeleteObject(handle.ToPointer());
 			}
 		}
@@ -437,25 +437,25 @@ namespace MiraTo.D3Viewer.Core
 			string calibrationUnit = this.m_data.ModelData.CalibrationUnit;
 			if (calibrationUnit != null) {
 				int length = calibrationUnit.Length;
-				int num = 0;
-				if (num < length) {
+				int i = 0;
+				if (i < length) {
 					do {
-						char c = calibrationUnit[num];
+						char c = calibrationUnit[i];
 						this.DisposeFont(c);
-						num++;
-					} while (num < length);
+						i++;
+					} while (i < length);
 				}
 			}
 			string gCalibrationUnit = this.m_data.ModelData.GCalibrationUnit;
 			if (gCalibrationUnit != null) {
 				int length2 = gCalibrationUnit.Length;
-				int num2 = 0;
-				if (num2 < length2) {
+				int j = 0;
+				if (j < length2) {
 					do {
-						char c2 = gCalibrationUnit[num2];
+						char c2 = gCalibrationUnit[j];
 						this.DisposeFont(c2);
-						num2++;
-					} while (num2 < length2);
+						j++;
+					} while (j < length2);
 				}
 			}
 		}
@@ -463,13 +463,13 @@ namespace MiraTo.D3Viewer.Core
 		{
 			if (str != null) {
 				int length = str.Length;
-				int num = 0;
+				int i = 0;
 				if (0 < length) {
 					do {
-						char ch = str[num];
+						char ch = str[i];
 						this.DisposeFont(ch);
-						num++;
-					} while (num < length);
+						i++;
+					} while (i < length);
 				}
 			}
 		}
@@ -490,32 +490,32 @@ namespace MiraTo.D3Viewer.Core
 			this.m_xTable = new double[this.m_data.ModelData.ImageWidth];
 			this.m_yTable = new double[this.m_data.ModelData.ImageHeight];
 			for (int i = 0; i < this.m_data.ModelData.ImageWidth; i++) {
-				double num = (double)i / (double)this.m_data.ModelData.ImageWidth;
-				double num2 = (D3ViewerConstants.ModelXMax - D3ViewerConstants.ModelXMin) * num;
-				double num3 = D3ViewerConstants.ModelXMin + num2;
-				this.m_xTable[i] = this.m_ratioX * num3;
+				double rateX = (double)i / this.m_data.ModelData.ImageWidth;
+				double spanX = (D3ViewerConstants.ModelXMax - D3ViewerConstants.ModelXMin) * rateX;
+				double modelX = D3ViewerConstants.ModelXMin + spanX;
+				this.m_xTable[i] = this.m_ratioX * modelX;
 			}
 			for (int j = 0; j < this.m_data.ModelData.ImageHeight; j++) {
-				double num4 = (double)j / (double)this.m_data.ModelData.ImageHeight;
-				double num5 = (D3ViewerConstants.ModelYMin - D3ViewerConstants.ModelYMax) * num4;
-				double num6 = D3ViewerConstants.ModelYMax + num5;
-				this.m_yTable[j] = this.m_ratioY * num6;
+				double rateY = (double)j / this.m_data.ModelData.ImageHeight;
+				double spanY = (D3ViewerConstants.ModelYMin - D3ViewerConstants.ModelYMax) * rateY;
+				double modelY = D3ViewerConstants.ModelYMax + spanY;
+				this.m_yTable[j] = this.m_ratioY * modelY;
 			}
 			for (int k = 0; k <= 65535; k++) {
-				double num7 = (D3ViewerConstants.ModelZMax - D3ViewerConstants.ModelZMin) * ((double)k / 65535);
-				double num8 = D3ViewerConstants.ModelZMin + num7;
-				this.m_zTable[k] = this.m_ratioZ * num8;
+				double spanZ = (D3ViewerConstants.ModelZMax - D3ViewerConstants.ModelZMin) * ((double)k / 65535);
+				double modelZ = D3ViewerConstants.ModelZMin + spanZ;
+				this.m_zTable[k] = this.m_ratioZ * modelZ;
 			}
 		}
 		
 		private void SetupRatio()
 		{
-			double num = System.Math.Max(0, this.m_data.ModelData.XSizeNM);
-			num = System.Math.Max(num, this.m_data.ModelData.YSizeNM);
-			num = System.Math.Max(num, this.m_data.ClippedZSizeNM);
-			this.m_ratioX = this.m_data.ModelData.XSizeNM / num;
-			this.m_ratioY = this.m_data.ModelData.YSizeNM / num;
-			this.m_ratioZ = this.m_data.ClippedZSizeNM / num;
+			double maxSizeNM = System.Math.Max(0, this.m_data.ModelData.XSizeNM);
+			maxSizeNM = System.Math.Max(maxSizeNM, this.m_data.ModelData.YSizeNM);
+			maxSizeNM = System.Math.Max(maxSizeNM, this.m_data.ClippedZSizeNM);
+			this.m_ratioX = this.m_data.ModelData.XSizeNM / maxSizeNM;
+			this.m_ratioY = this.m_data.ModelData.YSizeNM / maxSizeNM;
+			this.m_ratioZ = this.m_data.ClippedZSizeNM / maxSizeNM;
 		}
 		
 		private void Data_Change(object sender, EventArgs e)
