@@ -228,16 +228,16 @@ namespace MiraTo.D3Viewer.Core
 
         public int GetHeight(int x, int y)
         {
-            int num;
+            int height;
             unsafe
             {
                 IntPtr data = this.m_modelData.HeightData.Data;
                 ushort* ptr = (ushort*)(void*)data;
                 D3ViewerModelData d3ViewerModelData = this.m_modelData;
                 int row = d3ViewerModelData.ImageHeight - y - 1;
-                num = (int)ptr[d3ViewerModelData.ImageWidth * row + x];
+                height = (int)ptr[d3ViewerModelData.ImageWidth * row + x];
             }
-            return num;
+            return height;
         }
 
         public int GetClippedHeight(int x, int y)
@@ -250,23 +250,23 @@ namespace MiraTo.D3Viewer.Core
         {
             if (this.m_applicationData.PseudoColor == PseudoColors.User)
             {
-                int num = (int)((double)(this.m_applicationData.PseudoPalette.Length - 1) * height);
-                return this.m_applicationData.PseudoPalette[num];
+                int index = (int)((double)(this.m_applicationData.PseudoPalette.Length - 1) * height);
+                return this.m_applicationData.PseudoPalette[index];
             }
             return Module1.GetPseudoColor(this.m_applicationData.PseudoColor, height);
         }
 
         public Color GetColor(int height)
         {
-            return this.GetColor((double)height / (double)65535);
+            return this.GetColor((double)height / 65535);
         }
 
         public Color GetD2Color(double height)
         {
             if (this.m_applicationData.D2PseudoColor == PseudoColors.User)
             {
-                int num = (int)((double)(this.m_applicationData.D2PseudoPalette.Length - 1) * height);
-                return this.m_applicationData.D2PseudoPalette[num];
+                int index = (int)((double)(this.m_applicationData.D2PseudoPalette.Length - 1) * height);
+                return this.m_applicationData.D2PseudoPalette[index];
             }
             return Module1.GetPseudoColor(this.m_applicationData.D2PseudoColor, height);
         }
@@ -414,15 +414,15 @@ namespace MiraTo.D3Viewer.Core
                 }
             }
             Dib dib = new Dib(resolution, ImageTypes.RGB24);
-            int num = 0;
+            int minBrightness = 0;
             if (this.m_applicationData.BrightnessClippingData.Clip)
             {
-                num = this.m_applicationData.BrightnessClippingData.Min / 256;
+                minBrightness = this.m_applicationData.BrightnessClippingData.Min / 256;
             }
-            int num2 = 255;
+            int maxBrightness = 255;
             if (this.m_applicationData.BrightnessClippingData.Clip)
             {
-                num2 = this.m_applicationData.BrightnessClippingData.Max / 256;
+                maxBrightness = this.m_applicationData.BrightnessClippingData.Max / 256;
             }
             unsafe
             {
@@ -432,12 +432,12 @@ namespace MiraTo.D3Viewer.Core
                 {
                     for (int k = 0; k < dib.Width; k = k + 1)
                     {
-                        int num3 = this.m_modelData.ImageWidth * k / dib.Width;
-                        int num4 = this.m_modelData.ImageHeight * j / dib.Height;
-                        byte num5 = (byte)this.m_modelData.DibBrightness.GetPixel(num3, num4, Dib.Plane.R);
-                        num5 = (byte)Math.Min((int)num5, num2);
-                        double num6 = (double)((byte)Math.Max((int)num5, num) - num) / (double)Math.Max(num2 - num, 1);
-                        Color color = array[(int)(num6 * (double)255)];
+                        int sourceX = this.m_modelData.ImageWidth * k / dib.Width;
+                        int sourceY = this.m_modelData.ImageHeight * j / dib.Height;
+                        byte brightness = (byte)this.m_modelData.DibBrightness.GetPixel(sourceX, sourceY, Dib.Plane.R);
+                        brightness = (byte)Math.Min(brightness, maxBrightness);
+                        double rate = (double)((byte)Math.Max(brightness, minBrightness) - minBrightness) / Math.Max(maxBrightness - minBrightness, 1);
+                        Color color = array[(int)(rate * 255)];
                         byte* pixel = ptr + 3 * (dib.Width * (dib.Height - j - 1) + k);
                         pixel[0] = color.R;
                         pixel[1] = color.G;
@@ -551,15 +551,15 @@ namespace MiraTo.D3Viewer.Core
                 {
                     for (int k = 0; k < dib.Width; k = k + 1)
                     {
-                        int num = this.m_modelData.ImageWidth * k / dib.Width;
-                        int num2 = this.m_modelData.ImageHeight * j / dib.Height;
+                        int sourceX = this.m_modelData.ImageWidth * k / dib.Width;
+                        int sourceY = this.m_modelData.ImageHeight * j / dib.Height;
                         IntPtr data = this.m_modelData.HeightData.Data;
-                        ushort* ptr2 = (ushort*)(void*)data;
+                        ushort* heights = (ushort*)(void*)data;
                         D3ViewerModelData d3ViewerModelData = this.m_modelData;
-                        int num3 = d3ViewerModelData.ImageHeight - num2 - 1;
-                        int num4 = (int)ptr2[d3ViewerModelData.ImageWidth * num3 + num];
-                        int num5 = this.RawHeightToClippedHeight(num4);
-                        Color color = array[num5 / 256];
+                        int row = d3ViewerModelData.ImageHeight - sourceY - 1;
+                        int height = (int)heights[d3ViewerModelData.ImageWidth * row + sourceX];
+                        int clippedHeight = this.RawHeightToClippedHeight(height);
+                        Color color = array[clippedHeight / 256];
                         byte* pixel = ptr + 3 * (dib.Width * (dib.Height - j - 1) + k);
                         pixel[0] = color.R;
                         pixel[1] = color.G;
@@ -737,34 +737,34 @@ namespace MiraTo.D3Viewer.Core
 
         private unsafe void GetClippingParams(int* _min, int* _max, double* _ratio)
         {
-            int num = 65535;
-            int num2 = 0;
+            int max = 65535;
+            int min = 0;
             if (this.m_applicationData.ClippingData.ClipZ)
             {
-                num = Math.Min(65535, this.m_applicationData.ClippingData.MaxZ);
-                num2 = this.m_applicationData.ClippingData.MinZ;
+                max = Math.Min(65535, this.m_applicationData.ClippingData.MaxZ);
+                min = this.m_applicationData.ClippingData.MinZ;
             }
             if (this.IsNotHeightExists() && this.m_applicationData.BrightnessClippingData.Clip)
             {
-                num = Math.Min(num, this.m_applicationData.BrightnessClippingData.Max);
-                num2 = this.m_applicationData.BrightnessClippingData.Min;
+                max = Math.Min(max, this.m_applicationData.BrightnessClippingData.Max);
+                min = this.m_applicationData.BrightnessClippingData.Min;
             }
             if (this.m_applicationData.ExpandHeightRange)
             {
-                num = Math.Min(num, this.m_maxHeight);
+                max = Math.Min(max, this.m_maxHeight);
             }
-            double num3 = 65535d / (double)(num - num2);
+            double ratio = 65535d / (double)(max - min);
             if (_min != null)
             {
-                *_min = num2;
+                *_min = min;
             }
             if (_max != null)
             {
-                *_max = num;
+                *_max = max;
             }
             if (_ratio != null)
             {
-                *_ratio = num3;
+                *_ratio = ratio;
             }
         }
 
