@@ -58,48 +58,48 @@ namespace MiraTo.D3Viewer.Core.D2Model
         {
             if(this.m_data.ApplicationData.D3DispMode == DisplayMethods.Surface || this.m_data.ApplicationData.D3DispMode == DisplayMethods.WireFrame || this.m_data.ApplicationData.D3DispMode == DisplayMethods.TextureSurfaceBlend)
             {
-                int num = 0;
-                double num2;
+                int textWidth = 0;
+                double maxValue;
                 if(this.m_data.ApplicationData.ClippingData.ClipZ)
                 {
                     double maxZ = this.m_data.ApplicationData.ClippingData.MaxZ;
-                    num2 = this.m_data.ModelData.GCalibration * maxZ;
+                    maxValue = this.m_data.ModelData.GCalibration * maxZ;
                 }
                 else
                 {
-                    num2 = this.m_data.ModelData.ZSize;
+                    maxValue = this.m_data.ModelData.ZSize;
                 }
-                int num3 = 0;
+                int line = 0;
                 for(int i = 5; i > -1; i--)
                 {
-                    double num4 = ((double)i * num2 / 5.0);
-                    string s = num4.ToString(D3ViewerConstants.ValueFormat);
+                    double value = ((double)i * maxValue / 5.0);
+                    string s = value.ToString(D3ViewerConstants.ValueFormat);
                     SizeF sizeF = g.MeasureString(s, this.m_font);
                     Brush brush = new SolidBrush(this.m_data.ApplicationData.ScaleColor);
-                    g.DrawString(s, this.m_font, brush, (float)this.m_location.X, (float)((double)(this.m_location.Y + this.m_size.Height * num3 / 5) - (double)sizeF.Height * 0.5));
+                    g.DrawString(s, this.m_font, brush, (float)this.m_location.X, (float)((double)(this.m_location.Y + this.m_size.Height * line / 5) - (double)sizeF.Height * 0.5));
                     brush.Dispose();
-                    num = Math.Max(num, (int)(double)sizeF.Width);
-                    num3++;
+                    textWidth = Math.Max(textWidth, (int)sizeF.Width);
+                    line++;
                 }
-                num += 10;
-                int num5 = 1;
-                while(num5 < this.m_size.Height - 1)
+                textWidth += 10;
+                int y = 1;
+                while(y < this.m_size.Height - 1)
                 {
-                    Brush brush2 = new SolidBrush(this.m_data.GetColor(1.0 - (double)num5 / (double)this.m_size.Height));
-                    g.FillRectangle(brush2, num + this.m_location.X + 1, this.m_location.Y + num5, this.m_size.Width - 1, 1);
+                    Brush brush2 = new SolidBrush(this.m_data.GetColor(1.0 - (double)y / this.m_size.Height));
+                    g.FillRectangle(brush2, textWidth + this.m_location.X + 1, this.m_location.Y + y, this.m_size.Width - 1, 1);
                     brush2.Dispose();
-                    num5++;
+                    y++;
                 }
                 Pen pen = new Pen(this.m_data.ApplicationData.ScaleColor);
                 try
                 {
                     for(int j = 0; j < 5; j++)
                     {
-                        g.DrawLine(pen, num + this.Location.X + 4, this.Location.Y + this.Size.Height * j * 2 / 5 / 2, num + this.Location.X - 4, this.Location.Y + this.Size.Height * j * 2 / 5 / 2);
-                        g.DrawLine(pen, num + this.Location.X + 2, this.Location.Y + this.Size.Height * (j * 2 + 1) / 5 / 2, num + this.Location.X - 2, this.Location.Y + this.Size.Height * (j * 2 + 1) / 5 / 2);
+                        g.DrawLine(pen, textWidth + this.Location.X + 4, this.Location.Y + this.Size.Height * j * 2 / 5 / 2, textWidth + this.Location.X - 4, this.Location.Y + this.Size.Height * j * 2 / 5 / 2);
+                        g.DrawLine(pen, textWidth + this.Location.X + 2, this.Location.Y + this.Size.Height * (j * 2 + 1) / 5 / 2, textWidth + this.Location.X - 2, this.Location.Y + this.Size.Height * (j * 2 + 1) / 5 / 2);
                     }
-                    g.DrawLine(pen, num + this.Location.X + 4, this.Size.Height + this.Location.Y, num + this.Location.X - 4, this.Size.Height + this.Location.Y);
-                    Rectangle rect = new Rectangle(this.Location + new Size(num, 0), this.Size);
+                    g.DrawLine(pen, textWidth + this.Location.X + 4, this.Size.Height + this.Location.Y, textWidth + this.Location.X - 4, this.Size.Height + this.Location.Y);
+                    Rectangle rect = new Rectangle(this.Location + new Size(textWidth, 0), this.Size);
                     g.DrawRectangle(pen, rect);
                 }
                 finally

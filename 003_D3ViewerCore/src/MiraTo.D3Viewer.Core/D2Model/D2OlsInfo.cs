@@ -81,12 +81,12 @@ namespace MiraTo.D3Viewer.Core.D2Model
 
         public virtual void Draw(Graphics g, Rectangle clipRect)
         {
-            float num = g.Transform.Elements[0];
-            float num2 = g.Transform.Elements[3];
-            g.ScaleTransform((float)(1.0 / (double)num), (float)(1.0 / (double)num2));
+            float scaleX = g.Transform.Elements[0];
+            float scaleY = g.Transform.Elements[3];
+            g.ScaleTransform((float)(1.0 / scaleX), (float)(1.0 / scaleY));
             this.m_text.Text = this.GetString();
             this.m_text.Draw(g, clipRect);
-            g.ScaleTransform(num, num2);
+            g.ScaleTransform(scaleX, scaleY);
         }
 
         private string GetString()
