@@ -338,16 +338,16 @@ internal partial class Module1 {
         }
         
         internal static unsafe int SetDIBPalette(tagBITMAPINFO* lpBMI, tagRGBQUAD* rgbQuad) {
-            int num;
+            int colorCount;
             byte* lpOut;
             byte* lpBits;
-            uint num2 = (uint)(*((int*)(((byte*)lpBMI) + 32)));
-            if (num2 != 0) {
-                    num = (int)num2;
+            uint clrUsed = (uint)(*((int*)(((byte*)lpBMI) + 32)));
+            if (clrUsed != 0) {
+                    colorCount = (int)clrUsed;
             } else {
                 switch ((*((ushort*)(((byte*)lpBMI) + 14)) - 1)) {
                     case 0:
-                        num = 2;
+                        colorCount = 2;
                         break;
 
                     case 1:
@@ -392,29 +392,29 @@ internal partial class Module1 {
                     case 44:
                     case 45:
                     case 46:
-                        num = 0;
+                        colorCount = 0;
                         break;
 
                     case 3:
-                        num = 0x10;
+                        colorCount = 0x10;
                         break;
 
                     case 7:
                     case 15:
-                        num = 0x100;
+                        colorCount = 0x100;
                         break;
 
                     case 23:
                     case 47:
-                        num = 0;
+                        colorCount = 0;
                         break;
 
                     default:
-                        num = 0;
+                        colorCount = 0;
                         break;
                 }
             }
-            if (0 < num) {
+            if (0 < colorCount) {
                     lpBits = ((byte*)lpBMI) + 40 + 1;
                     lpOut = ((byte*)rgbQuad) + 1;
                 do {
@@ -424,22 +424,22 @@ internal partial class Module1 {
                     lpBits[2] = lpOut[2];
                     lpOut += 4;
                     lpBits += 4;
-                    num -= 1;
+                    colorCount -= 1;
                 }
-                while (0 < num);
+                while (0 < colorCount);
             }
             return 1;
         }
 
         internal static unsafe sbyte* FindDIBBits(sbyte* lpbi) {
-            ushort num;
-            uint num2 = (uint)(*((int*)lpbi));
-            if (num2 == 0x28L) {
-                    num = (ushort)(DIBNumColors(lpbi) << 2);
+            ushort paletteSize;
+            uint headerSize = (uint)(*((int*)lpbi));
+            if (headerSize == 0x28L) {
+                    paletteSize = (ushort)(DIBNumColors(lpbi) << 2);
             } else {
-                    num = (ushort)(DIBNumColors(lpbi) * 3L);
+                    paletteSize = (ushort)(DIBNumColors(lpbi) * 3L);
             }
-            return (lpbi + (num + num2));
+            return (lpbi + (paletteSize + headerSize));
         }
 
         internal static unsafe ushort PaletteSize(sbyte* lpbi) {
@@ -450,17 +450,17 @@ internal partial class Module1 {
         }
 
         internal static unsafe ushort DIBNumColors(sbyte* lpbi) {
-            ushort num;
+            ushort bitCount;
             if (*((int*)lpbi) == 40) {
-                    uint num2 = (uint)(*((int*)(lpbi + 32)));
-                    if (num2 != 0) {
-                            return (ushort)num2;
+                    uint clrUsed = (uint)(*((int*)(lpbi + 32)));
+                    if (clrUsed != 0) {
+                            return (ushort)clrUsed;
                     }
-                num = *((ushort*)(lpbi + 14));
+                bitCount = *((ushort*)(lpbi + 14));
             } else {
-                num = *((ushort*)(lpbi + 10));
+                bitCount = *((ushort*)(lpbi + 10));
             }
-            switch ((num - 1)) {
+            switch ((bitCount - 1)) {
                 case 0:
                     return 2;
 
@@ -590,16 +590,16 @@ internal partial class Module1 {
         }
 
         internal static unsafe void SetRainbow2Color(double height, double* pRed, double* pGreen, double* pBlue) {
-            double num;
+            double doubled;
             if ((0 <= height) && (height < 0.5)) {
                 *pRed = 0;
-                num = height * 2;
-                *pGreen = num;
-                *pBlue = 1 - num;
+                doubled = height * 2;
+                *pGreen = doubled;
+                *pBlue = 1 - doubled;
             } else {
-                num = height * 2;
-                *pRed = num - 1;
-                *pGreen = 2 - num;
+                doubled = height * 2;
+                *pRed = doubled - 1;
+                *pGreen = 2 - doubled;
                 *pBlue = 0;
             }
         }
@@ -656,74 +656,68 @@ internal partial class Module1 {
         }
 
         internal static double GetDotProduct(Point3D v1, Point3D v2) {
-            double num2 = v1.X * v2.X;
-            double num = num2 + (v1.Y * v2.Y);
-            return (num + (v1.Z * v2.Z));
+            return v1.X * v2.X + v1.Y * v2.Y + v1.Z * v2.Z;
         }
 
         internal static bool IsFrontPolygon(Point3D point1, Point3D point2, Point3D point3, ModelView mv, PictureBox pic) {
-            double num;
-            double num2;
-            double num3;
+            double dot;
             Point3D normal;
             Point3D other;
             double z = mv.TranslateMatrix[2, 3] * 2;
             point1.Z += z;
-            num = mv.TranslateMatrix[2, 3] * 2;
-            point2.Z += num;
-            num2 = mv.TranslateMatrix[2, 3] * 2;
-            point3.Z += num2;
+            point2.Z += z;
+            point3.Z += z;
             normal = D3Utility.GetNormal(point1, point2, point3);
             other = new Point3D(-point1.X, -point1.Y, -point1.Z);
-            num3 = (normal.X * other.X) + (normal.Y * other.Y) + (normal.Z * other.Z);
-            return (num3 > 0);
+            dot = (normal.X * other.X) + (normal.Y * other.Y) + (normal.Z * other.Z);
+            return (dot > 0);
         }
 
         internal static bool IsOutline(Point3D start, Point3D end, Point3D left, Point3D right, ModelView mv) {
-            Point3D otherPoint;
-            Point3D otherPoint2;
-            Point3D otherPoint3;
-            Point3D otherPoint4;
-            otherPoint = mv.Matrix.Transform(start);
-            otherPoint2 = mv.Matrix.Transform(end);
-            otherPoint3 = mv.Matrix.Transform(left);
-            otherPoint4 = mv.Matrix.Transform(right);
-            return (IsFrontPolygon(otherPoint, otherPoint2, otherPoint3, mv, null) == !(IsFrontPolygon(otherPoint2, otherPoint, otherPoint4, mv, null)));
+            Point3D viewStart;
+            Point3D viewEnd;
+            Point3D viewLeft;
+            Point3D viewRight;
+            viewStart = mv.Matrix.Transform(start);
+            viewEnd = mv.Matrix.Transform(end);
+            viewLeft = mv.Matrix.Transform(left);
+            viewRight = mv.Matrix.Transform(right);
+            return (IsFrontPolygon(viewStart, viewEnd, viewLeft, mv, null) == !(IsFrontPolygon(viewEnd, viewStart, viewRight, mv, null)));
         }
 
         internal static int ChooseAxis(Point3D[] starts, Point3D[] ends, Point3D[] lefts, Point3D[] rights, int offset, D3ViewOpenGL openGL) {
-            int num;
-            int num2;
-            int num3;
-            int num4 = offset;
-            num3 = 0;
-            num2 = 0;
-            num = offset;
-            int num5 = offset + 4;
-            while (num < num5) {
-                if (IsOutline(starts[num], ends[num], lefts[num], rights[num], openGL.CurrentModelView)) {
-                    Point point = openGL.GetD2Position(starts[num]);
-                    if (point.X > num3) {
-                        num4 = num;
-                        num3 = point.X;
-                        num2 = point.Y;
-                    } else if ((point.X == num3) && (point.Y > num2)) {
-                        num4 = num;
-                        num2 = point.Y;
+            int i;
+            int maxY;
+            int maxX;
+            int chosen = offset;
+            maxX = 0;
+            maxY = 0;
+            i = offset;
+            int end = offset + 4;
+            while (i < end) {
+                if (IsOutline(starts[i], ends[i], lefts[i], rights[i], openGL.CurrentModelView)) {
+                    Point point = openGL.GetD2Position(starts[i]);
+                    if (point.X > maxX) {
+                        chosen = i;
+                        maxX = point.X;
+                        maxY = point.Y;
+                    } else if ((point.X == maxX) && (point.Y > maxY)) {
+                        chosen = i;
+                        maxY = point.Y;
                     }
-                    Point point2 = openGL.GetD2Position(ends[num]);
-                    if (point2.X > num3) {
-                        num4 = num;
-                        num3 = point2.X;
-                        num2 = point2.Y;
-                    } else if ((point2.X == num3) && (point2.Y > num2)) {
-                        num4 = num;
-                        num2 = point2.Y;
+                    Point point2 = openGL.GetD2Position(ends[i]);
+                    if (point2.X > maxX) {
+                        chosen = i;
+                        maxX = point2.X;
+                        maxY = point2.Y;
+                    } else if ((point2.X == maxX) && (point2.Y > maxY)) {
+                        chosen = i;
+                        maxY = point2.Y;
                     }
                 }
-                num++;
+                i++;
             }
-            return num4;
+            return chosen;
         }
 
         internal static unsafe Color GetPseudoColor(PseudoColors mode, double height) {
