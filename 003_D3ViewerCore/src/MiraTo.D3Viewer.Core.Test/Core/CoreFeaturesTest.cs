@@ -12,10 +12,10 @@ using NUnit.Framework;
 namespace MiraTo.D3Viewer.Core.Test.Core
 {
     /// <summary>
-    /// The Core's jobs beside the program's own: 2D viewer, section profile, models, operations, facade, LUT.
+    /// The Core's features beside the program's own: 2D viewer, section profile, models, operations, facade, LUT.
     /// </summary>
     [TestFixture]
-    public class CoreJobsTest
+    public class CoreFeaturesTest
     {
         private D3ViewerData m_data;
         private Form m_form;
