@@ -130,7 +130,7 @@ namespace MiraTo.D3Viewer.Wellatec.Command
 
 				double scale = scaleHorz < scaleVert ? scaleHorz : scaleVert;
 
-				Image temp = StrechImage(image_, scale);
+				Image temp = StretchImage(image_, scale);
 
 				image_.Dispose();
 				image_ = null;
@@ -143,16 +143,16 @@ namespace MiraTo.D3Viewer.Wellatec.Command
 			e.HasMorePages = false;
 		}
 
-		private Image StrechImage(Image orgImage, double dRatio)
+		private Image StretchImage(Image orgImage, double dRatio)
 		{
 			Size szNew = new Size((int)(orgImage.Size.Width * dRatio), (int)(orgImage.Size.Height * dRatio));
-			Image strechImage = new Bitmap(szNew.Width, szNew.Height);
-			using (Graphics grp = Graphics.FromImage(strechImage))
+			Image stretchImage = new Bitmap(szNew.Width, szNew.Height);
+			using (Graphics grp = Graphics.FromImage(stretchImage))
 			{
-				grp.DrawImage(orgImage, 0, 0, strechImage.Width, strechImage.Height);
+				grp.DrawImage(orgImage, 0, 0, stretchImage.Width, stretchImage.Height);
 			}
 
-			return strechImage;
+			return stretchImage;
 		}
 	}
 	public class FilePreviewScreenShotCommand : ScreenShotBaseCommand
