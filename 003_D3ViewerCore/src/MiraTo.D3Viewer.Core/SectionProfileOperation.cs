@@ -108,7 +108,7 @@ namespace MiraTo.D3Viewer.Core
 			m_data = d2Control.D3ViewerData;
 			m_profileLine = new D2Line();
 			m_mniVertical = new MenuItem( "Vertical", new EventHandler( mniVertical_Click ) );
-			m_mniHorizontal = new MenuItem( "Horizontal", new EventHandler( mniHerizontal_Click ) );
+			m_mniHorizontal = new MenuItem( "Horizontal", new EventHandler( mniHorizontal_Click ) );
 			m_mniFree = new MenuItem( "Free", new EventHandler( mniFree_Click ) );
 			m_menu = new ContextMenu( new MenuItem[] { m_mniVertical, m_mniHorizontal, m_mniFree } );
 		}
@@ -368,7 +368,7 @@ namespace MiraTo.D3Viewer.Core
 		/// </summary>
 		/// <param name="sender">水平線メニュー</param>
 		/// <param name="e">イベント情報</param>
-		private void mniHerizontal_Click(object sender, System.EventArgs e)
+		private void mniHorizontal_Click(object sender, System.EventArgs e)
 		{
 			// プロファイル線の種類を水平線に変更します
 			m_mode = SectionProfileDrawMode.Horizontal;
