@@ -163,28 +163,22 @@ namespace MiraTo.D3Viewer.Core
             o.m_dZoomSize = m_dZoomSize;
             o.m_bDigitalZoom = m_bDigitalZoom;
 
-            string temp1;
-            temp1 = m_scanMode;
-            if (null != temp1)
+            if (null != m_scanMode)
             {
-                o.m_scanMode = (string)temp1.Clone();
+                o.m_scanMode = (string)m_scanMode.Clone();
             }
             o.m_bColor = m_bColor;
             o.m_bChangedBright = m_bChangedBright;
 
-            string temp2;
-            temp2 = m_strConfcal;
-            if (null != temp2)
+            if (null != m_strConfcal)
             {
-                o.m_strConfcal = (string)temp2.Clone();
+                o.m_strConfcal = (string)m_strConfcal.Clone();
             }
             o.m_bHeightExists = m_bHeightExists;
 
-            string temp3;
-            temp3 = m_strAmp;
-            if (null != temp3)
+            if (null != m_strAmp)
             {
-                o.m_strAmp = (string)temp3.Clone();
+                o.m_strAmp = (string)m_strAmp.Clone();
             }
 
             return o;
