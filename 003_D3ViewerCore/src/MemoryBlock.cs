@@ -215,11 +215,11 @@ class DibMemoryManager
 			return block2;
 		}
 
-		IntPtr ptr2 = NativeMethods.GlobalAlloc(64u, (UIntPtr)_size);
+		IntPtr newAddress = NativeMethods.GlobalAlloc(64u, (UIntPtr)_size);
 
-		if (ptr2 != (IntPtr)0)
+		if (newAddress != (IntPtr)0)
 		{
-			MemoryBlock block3 = new MemoryBlock(ptr2, _size);
+			MemoryBlock block3 = new MemoryBlock(newAddress, _size);
 			allocations.Add(block3);
 			allocations.Sort(MemoryBlock.Compare);
 			return block3;
@@ -267,18 +267,13 @@ class DibMemoryManager
 				{
 					DibMemoryManager.Move(allocation, address);
 				}
-				IntPtr intPtr;
-				IntPtr ptr2 = allocation.Address;
-				UInt32 number = allocation.Size;
-				intPtr = new IntPtr(ptr2.ToInt64() + number);
-				address = intPtr;
+				address = new IntPtr(allocation.Address.ToInt64() + allocation.Size);
 			}
 			if (m_evReallocated != null)
 			{
-				EventArgs ea = EventArgs.Empty;
 				if (m_evReallocated != null)
 				{
-					m_evReallocated(null, ea);
+					m_evReallocated(null, EventArgs.Empty);
 				}
 			}
 		}
@@ -303,17 +298,14 @@ class DibMemoryManager
 		for (int i = 0; i < allocations.Count; i++)
 		{
 			MemoryBlock allocation = allocations[i];
-			IntPtr intPtr;
-			IntPtr ptr2 = allocation.Address;
+			IntPtr blockAddress = allocation.Address;
 
-			UInt32 _size2 = (UInt32)(ptr2.ToInt64() - address.ToInt64());
+			UInt32 _size2 = (UInt32)(blockAddress.ToInt64() - address.ToInt64());
 			if (_size2 >= _size)
 			{
 				return new MemoryBlock(address, _size2);
 			}
-			Int64 number = allocation.Size;
-			intPtr = new IntPtr(ptr2.ToInt64() + number);
-			address = intPtr;
+			address = new IntPtr(blockAddress.ToInt64() + allocation.Size);
 		}
 
 		UInt32 _size3 = (UInt32)(DibMemoryManager.address.ToInt64() + (size - address.ToInt64()));
