@@ -115,12 +115,12 @@ namespace MiraTo.D3Viewer.Core
 		}
 	}
 	[System.Runtime.CompilerServices.SpecialName]
-	protected void raise_Change(object i1, EventArgs i2)
+	protected void raise_Change(object sender, EventArgs e)
 	{
 		EventHandler eventHandler = m_changeHandler;
 		if (eventHandler != null)
 		{
-			eventHandler(i1, i2);
+			eventHandler(sender, e);
 		}
 	}
 
