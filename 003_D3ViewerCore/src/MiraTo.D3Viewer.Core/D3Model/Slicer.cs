@@ -215,10 +215,7 @@ namespace MiraTo.D3Viewer.Core.D3Model
                 try
                 {
                     System.Drawing.Color color = this.Color;
-                    System.Drawing.Color color2 = this.Color;
-                    System.Drawing.Color color3 = this.Color;
-                    double alpha = this.m_alpha;
-                    Module1.glColor4d((double)color.R / 255.0, (double)color2.G / 255.0, (double)color3.B / 255.0, alpha);
+                    Module1.glColor4d(color.R / 255.0, color.G / 255.0, color.B / 255.0, this.m_alpha);
                     Module1.glBegin(7u);
                     try
                     {

@@ -91,10 +91,7 @@ namespace MiraTo.D3Viewer.Core.D3Model
         }
         public override void Render()
         {
-            IRenderer openGL = this.m_openGL;
-            D3ViewOpenGL d3ViewOpenGL = (D3ViewOpenGL)openGL;
-            System.Drawing.Color color = this.m_color;
-            openGL.SetMaterialColor(color);
+            this.m_openGL.SetMaterialColor(this.m_color);
             this.m_openGL.EnableStrictColorLight(true);
             if(this.m_data.ApplicationData.D3RatioZ != 0.0)
             {
@@ -102,22 +99,16 @@ namespace MiraTo.D3Viewer.Core.D3Model
             }
             Module1.glPolygonMode(1032u, 6913u);
             Module1.glDisable(3553u);
-            float width = this.m_width;
-            Module1.glLineWidth(width);
+            Module1.glLineWidth(this.m_width);
             try
             {
                 Module1.glDepthMask(0);
                 Module1.glBegin(1u);
                 try
                 {
-                    Point3 model = new Point3(this.m_x1, this.m_y1, 0);
-                    Point3D point = this.m_openGL.ModelToD3(model);
-                    Point3 model2 = new Point3(this.m_x2, this.m_y2, 0);
-                    Point3D point2 = this.m_openGL.ModelToD3(model2);
-                    Point3 model3 = new Point3(0, 0, 0);
-                    Point3D point3D = this.m_openGL.ModelToD3(model3);
-                    Point3 model4 = new Point3(this.m_data.ModelData.ImageWidth - 1, this.m_data.ModelData.ImageHeight - 1, 65535);
-                    Point3D point3D2 = this.m_openGL.ModelToD3(model4);
+                    Point3D point = this.m_openGL.ModelToD3(new Point3(this.m_x1, this.m_y1, 0));
+                    Point3D point2 = this.m_openGL.ModelToD3(new Point3(this.m_x2, this.m_y2, 0));
+                    Point3D point3D2 = this.m_openGL.ModelToD3(new Point3(this.m_data.ModelData.ImageWidth - 1, this.m_data.ModelData.ImageHeight - 1, 65535));
                     point3D2.Z *= 1.1;
                     Module1.glVertex3d(point.X, point.Y, point3D2.Z);
                     Module1.glVertex3d(point2.X, point2.Y, point3D2.Z);
