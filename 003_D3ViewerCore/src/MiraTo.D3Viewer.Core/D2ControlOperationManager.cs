@@ -31,21 +31,18 @@ namespace MiraTo.D3Viewer.Core
 		// 指定したマウスオペレーションをセットする
 		public void SetOperation(ID2ViewerControlOperation operation)
 		{
-			ID2ViewerControlOperation operation2 = m_operation;
-			operation2?.Uninitialize();
+			m_operation?.Uninitialize();
 			m_operation = operation;
 			operation?.Initialize();
 		}
 
 		public void Initialize()
 		{
-			ID2ViewerControlOperation operation = m_operation;
-			operation?.Initialize();
+			m_operation?.Initialize();
 		}
 		public void Uninitialize()
 		{
-			ID2ViewerControlOperation operation = m_operation;
-			operation?.Uninitialize();
+			m_operation?.Uninitialize();
 		}
 
 		private void MouseDown(object sender, MouseEventArgs e)
