@@ -148,23 +148,19 @@ namespace MiraTo.D3Viewer.Core.Utility
 		public unsafe static void OptimizeDib(Dib srcDib, int* pMax)
 		{
 
-			Size s = srcDib.Size;
-			int width = s.Width;
-			s = srcDib.Size;
-			int height = s.Height;
+			int width = srcDib.Size.Width;
+			int height = srcDib.Size.Height;
 
 			if (srcDib.ImageType == ImageTypes.Gray16 || srcDib.ImageType == ImageTypes.Index16)
 			{
-				ushort* pSrc;
-				pSrc = (ushort*)srcDib.DibBits.ToPointer();
+				ushort* pSrc = (ushort*)srcDib.DibBits.ToPointer();
 
 				int max = 0;
-				int i = 0;
 				int n = height * width;
 
-				for (int max2 = n; i < max2; i++)
+				for (int i = 0; i < n; i++)
 				{
-					max = Math.Max(max, (int)(*(pSrc + i)));
+					max = Math.Max(max, *(pSrc + i));
 				}
 
 				if (max == 0)
@@ -174,10 +170,9 @@ namespace MiraTo.D3Viewer.Core.Utility
 
 				double coeff = 0xFFFF / (double)max;
 
-				int idx = 0;
-				for (int i2 = n; idx < i2; idx++)
+				for (int idx = 0; idx < n; idx++)
 				{
-					*(ushort*)(pSrc + idx) = (ushort)((uint)((double)(*(ushort*)(pSrc + idx)) * coeff) & 65535u);
+					*(pSrc + idx) = (ushort)((uint)(*(pSrc + idx) * coeff) & 65535u);
 				}
 
 				if (pMax != null)
@@ -187,39 +182,36 @@ namespace MiraTo.D3Viewer.Core.Utility
 			}
 			else
 			{
-				if (srcDib.ImageType != 0 && srcDib.ImageType != ImageTypes.Index8)
+				if (srcDib.ImageType != ImageTypes.Gray8 && srcDib.ImageType != ImageTypes.Index8)
 				{
 					throw new NotSupportedException();
 				}
 
-				byte* pSrc2;
-				pSrc2 = (byte*)srcDib.DibBits.ToPointer();
+				byte* pSrc2 = (byte*)srcDib.DibBits.ToPointer();
 
-				int min = 0;
-				int i2 = 0;
+				int max = 0;
 				int n = height * width;
 
-				for (int max2 = n; i2 < max2; i2++)
+				for (int i = 0; i < n; i++)
 				{
-					min = Math.Max(min, (int)(*(pSrc2 + i2)));
+					max = Math.Max(max, *(pSrc2 + i));
 				}
 
-				if (min == 0)
+				if (max == 0)
 				{
-					min = 255;
+					max = 255;
 				}
 
-				double coeff = 255 / (double)min;
+				double coeff = 255 / (double)max;
 
-				int idx = 0;
-				for (int i3 = n; idx < i3; idx++)
+				for (int idx = 0; idx < n; idx++)
 				{
-					*(pSrc2 + idx) = (byte)((uint)((double)(*(pSrc2 + idx)) * coeff) & 255u);
+					*(pSrc2 + idx) = (byte)((uint)(*(pSrc2 + idx) * coeff) & 255u);
 				}
 
 				if (pMax != null)
 				{
-					*pMax = min;
+					*pMax = max;
 				}
 			}
 
@@ -230,33 +222,28 @@ namespace MiraTo.D3Viewer.Core.Utility
 		public unsafe static void OptimizeDib(Dib srcDib, int* pMin, int* pMax)
 		{
 
-			Size s = srcDib.Size;
-			int width = s.Width;
-			s = srcDib.Size;
-			int height = s.Height;
+			int width = srcDib.Size.Width;
+			int height = srcDib.Size.Height;
 
 			if (srcDib.ImageType == ImageTypes.Gray16 || srcDib.ImageType == ImageTypes.Index16)
 			{
-				ushort* pSrc;
-				pSrc = (ushort*)srcDib.DibBits.ToPointer();
+				ushort* pSrc = (ushort*)srcDib.DibBits.ToPointer();
 
 				int min = 65535;
 				int max = 0;
-				int i = 0;
 				int n = height * width;
 
-				for (int max2 = n; i < max2; i++)
+				for (int i = 0; i < n; i++)
 				{
-					min = Math.Min(min, (int)(*(pSrc + i)));
-					max = Math.Max(max, (int)(*(pSrc + i)));
+					min = Math.Min(min, *(pSrc + i));
+					max = Math.Max(max, *(pSrc + i));
 				}
 
 				double coeff = (max == min) ? 0 : 65535 / (double)(max - min);
 
-				int idx = 0;
-				for (int i2 = n; idx < i2; idx++)
+				for (int idx = 0; idx < n; idx++)
 				{
-					*(ushort*)(pSrc + idx) = (ushort)((uint)((*(ushort*)(pSrc + idx) - min) * coeff) & 65535u);
+					*(pSrc + idx) = (ushort)((uint)((*(pSrc + idx) - min) * coeff) & 65535u);
 				}
 
 				if (pMin != null)
@@ -270,29 +257,26 @@ namespace MiraTo.D3Viewer.Core.Utility
 			}
 			else
 			{
-				if (srcDib.ImageType != 0 && srcDib.ImageType != ImageTypes.Index8)
+				if (srcDib.ImageType != ImageTypes.Gray8 && srcDib.ImageType != ImageTypes.Index8)
 				{
 					throw new NotSupportedException();
 				}
 
-				byte* pSrc2;
-				pSrc2 = (byte*)srcDib.DibBits.ToPointer();
+				byte* pSrc2 = (byte*)srcDib.DibBits.ToPointer();
 
 				int min = 255;
 				int max = 0;
-				int i = 0;
 				int n = height * width;
 
-				for (int max2 = n; i < max2; i++)
+				for (int i = 0; i < n; i++)
 				{
-					min = Math.Min(min, (int)(*(pSrc2 + i)));
-					max = Math.Max(max, (int)(*(pSrc2 + i)));
+					min = Math.Min(min, *(pSrc2 + i));
+					max = Math.Max(max, *(pSrc2 + i));
 				}
 
 				double coeff = (max == min) ? 0 : 255 / (double)(max - min);
 
-				int idx = 0;
-				for (int i2 = n; idx < i2; idx++)
+				for (int idx = 0; idx < n; idx++)
 				{
 					*(pSrc2 + idx) = (byte)((uint)((*(pSrc2 + idx) - min) * coeff) & 255u);
 				}
@@ -313,44 +297,38 @@ namespace MiraTo.D3Viewer.Core.Utility
 		public unsafe static void ExtendDib(Dib srcDib, int existMax)
 		{
 
-			Size s = srcDib.Size;
-			int width = s.Width;
-			s = srcDib.Size;
-			int height = s.Height;
+			int width = srcDib.Size.Width;
+			int height = srcDib.Size.Height;
 
 			if (srcDib.ImageType == ImageTypes.Gray16 || srcDib.ImageType == ImageTypes.Index16)
 			{
-				ushort* pSrc;
-				pSrc = (ushort*)srcDib.DibBits.ToPointer();
+				ushort* pSrc = (ushort*)srcDib.DibBits.ToPointer();
 
 				double coeff = 65535 / (double)existMax;
 
-				int i = 0;
 				int n = height * width;
 
-				for (int max = n; i < max; i++)
+				for (int i = 0; i < n; i++)
 				{
-					*(ushort*)(pSrc + i) = (ushort)((uint)((double)(*(ushort*)(pSrc + i)) * coeff) & 65535u);
+					*(pSrc + i) = (ushort)((uint)(*(pSrc + i) * coeff) & 65535u);
 				}
 			}
 			else
 			{
-				if (srcDib.ImageType != 0 && srcDib.ImageType != ImageTypes.Index8)
+				if (srcDib.ImageType != ImageTypes.Gray8 && srcDib.ImageType != ImageTypes.Index8)
 				{
 					throw new NotSupportedException();
 				}
 
-				byte* pSrc2;
-				pSrc2 = (byte*)srcDib.DibBits.ToPointer();
+				byte* pSrc2 = (byte*)srcDib.DibBits.ToPointer();
 
 				double coeff = 255 / (double)existMax;
 
-				int i = 0;
 				int n = height * width;
 
-				for (int max = n; i < max; i++)
+				for (int i = 0; i < n; i++)
 				{
-					*(pSrc2 + i) = (byte)((uint)((double)(*(pSrc2 + i)) * coeff) & 255u);
+					*(pSrc2 + i) = (byte)((uint)(*(pSrc2 + i) * coeff) & 255u);
 				}
 			}
 		}
