@@ -231,11 +231,9 @@ namespace MiraTo.D3Viewer.Core
             int height;
             unsafe
             {
-                IntPtr data = this.m_modelData.HeightData.Data;
-                ushort* ptr = (ushort*)(void*)data;
-                D3ViewerModelData d3ViewerModelData = this.m_modelData;
-                int row = d3ViewerModelData.ImageHeight - y - 1;
-                height = (int)ptr[d3ViewerModelData.ImageWidth * row + x];
+                ushort* ptr = (ushort*)(void*)this.m_modelData.HeightData.Data;
+                int row = this.m_modelData.ImageHeight - y - 1;
+                height = ptr[this.m_modelData.ImageWidth * row + x];
             }
             return height;
         }
@@ -250,7 +248,7 @@ namespace MiraTo.D3Viewer.Core
         {
             if (this.m_applicationData.PseudoColor == PseudoColors.User)
             {
-                int index = (int)((double)(this.m_applicationData.PseudoPalette.Length - 1) * height);
+                int index = (int)((this.m_applicationData.PseudoPalette.Length - 1) * height);
                 return this.m_applicationData.PseudoPalette[index];
             }
             return Module1.GetPseudoColor(this.m_applicationData.PseudoColor, height);
@@ -265,7 +263,7 @@ namespace MiraTo.D3Viewer.Core
         {
             if (this.m_applicationData.D2PseudoColor == PseudoColors.User)
             {
-                int index = (int)((double)(this.m_applicationData.D2PseudoPalette.Length - 1) * height);
+                int index = (int)((this.m_applicationData.D2PseudoPalette.Length - 1) * height);
                 return this.m_applicationData.D2PseudoPalette[index];
             }
             return Module1.GetPseudoColor(this.m_applicationData.D2PseudoColor, height);
@@ -401,16 +399,16 @@ namespace MiraTo.D3Viewer.Core
 
         private Dib CreatePseudoBrightnessDib(Size resolution, [MarshalAs(UnmanagedType.U1)]bool is2D)
         {
-            Color[] array = new Color[256];
-            for (int i = 0; i < array.Length; ++i)
+            Color[] palette = new Color[256];
+            for (int i = 0; i < palette.Length; ++i)
             {
                 if (is2D)
                 {
-                    array[i] = this.GetD2Color((double)i / (double)256);
+                    palette[i] = this.GetD2Color((double)i / 256);
                 }
                 else
                 {
-                    array[i] = this.GetColor((double)i / (double)256);
+                    palette[i] = this.GetColor((double)i / 256);
                 }
             }
             Dib dib = new Dib(resolution, ImageTypes.RGB24);
@@ -426,8 +424,7 @@ namespace MiraTo.D3Viewer.Core
             }
             unsafe
             {
-                IntPtr dibBits = dib.DibBits;
-                byte* ptr = (byte*)(void*)dibBits;
+                byte* ptr = (byte*)(void*)dib.DibBits;
                 for (int j = 0; j < dib.Height; j = j + 1)
                 {
                     for (int k = 0; k < dib.Width; k = k + 1)
@@ -437,7 +434,7 @@ namespace MiraTo.D3Viewer.Core
                         byte brightness = (byte)this.m_modelData.DibBrightness.GetPixel(sourceX, sourceY, Dib.Plane.R);
                         brightness = (byte)Math.Min(brightness, maxBrightness);
                         double rate = (double)((byte)Math.Max(brightness, minBrightness) - minBrightness) / Math.Max(maxBrightness - minBrightness, 1);
-                        Color color = array[(int)(rate * 255)];
+                        Color color = palette[(int)(rate * 255)];
                         byte* pixel = ptr + 3 * (dib.Width * (dib.Height - j - 1) + k);
                         pixel[0] = color.R;
                         pixel[1] = color.G;
@@ -450,7 +447,7 @@ namespace MiraTo.D3Viewer.Core
 
         private Dib CreatePseudoBrightnessDib([MarshalAs(UnmanagedType.U1)]bool is2D)
         {
-            Size resolution = default(Size);
+            Size resolution;
             if (this.m_d2ImageSize.Width == 0)
             {
                 resolution = this.m_modelData.ImageSize;
@@ -469,7 +466,7 @@ namespace MiraTo.D3Viewer.Core
 
         private void CreateD2Image()
         {
-            Size resolution = default(Size);
+            Size resolution;
             if (this.m_d2ImageSize.Width == 0)
             {
                 resolution = this.m_modelData.ImageSize;
@@ -527,13 +524,12 @@ namespace MiraTo.D3Viewer.Core
 
         private Dib MakeSurfaceDib()
         {
-            Color[] array = new Color[256];
-            for (int i = 0; i < array.Length; ++i)
+            Color[] palette = new Color[256];
+            for (int i = 0; i < palette.Length; ++i)
             {
-                Color d2Color = this.GetD2Color((double)i / (double)256);
-                array[i] = d2Color;
+                palette[i] = this.GetD2Color((double)i / 256);
             }
-            Size resolution = default(Size);
+            Size resolution;
             if (this.m_d2ImageSize.Width == 0)
             {
                 resolution = this.m_modelData.ImageSize;
@@ -545,21 +541,18 @@ namespace MiraTo.D3Viewer.Core
             Dib dib = new Dib(resolution, ImageTypes.RGB24);
             unsafe
             {
-                IntPtr dibBits = dib.DibBits;
-                byte* ptr = (byte*)(void*)dibBits;
+                byte* ptr = (byte*)(void*)dib.DibBits;
                 for (int j = 0; j < dib.Height; j = j + 1)
                 {
                     for (int k = 0; k < dib.Width; k = k + 1)
                     {
                         int sourceX = this.m_modelData.ImageWidth * k / dib.Width;
                         int sourceY = this.m_modelData.ImageHeight * j / dib.Height;
-                        IntPtr data = this.m_modelData.HeightData.Data;
-                        ushort* heights = (ushort*)(void*)data;
-                        D3ViewerModelData d3ViewerModelData = this.m_modelData;
-                        int row = d3ViewerModelData.ImageHeight - sourceY - 1;
-                        int height = (int)heights[d3ViewerModelData.ImageWidth * row + sourceX];
+                        ushort* heights = (ushort*)(void*)this.m_modelData.HeightData.Data;
+                        int row = this.m_modelData.ImageHeight - sourceY - 1;
+                        int height = heights[this.m_modelData.ImageWidth * row + sourceX];
                         int clippedHeight = this.RawHeightToClippedHeight(height);
-                        Color color = array[clippedHeight / 256];
+                        Color color = palette[clippedHeight / 256];
                         byte* pixel = ptr + 3 * (dib.Width * (dib.Height - j - 1) + k);
                         pixel[0] = color.R;
                         pixel[1] = color.G;
@@ -753,7 +746,7 @@ namespace MiraTo.D3Viewer.Core
             {
                 max = Math.Min(max, this.m_maxHeight);
             }
-            double ratio = 65535d / (double)(max - min);
+            double ratio = 65535d / (max - min);
             if (_min != null)
             {
                 *_min = min;
