@@ -193,7 +193,7 @@ namespace MiraTo.D3Viewer.Core
 			int i = 0;
 			if (i < text.Length) {
 				do {
-					OpenGLAPI.glCallList((uint)text[i]);
+					OpenGLAPI.glCallList(text[i]);
 					i++;
 				} while (i < text.Length);
 			}
@@ -204,7 +204,7 @@ namespace MiraTo.D3Viewer.Core
 			int i = 0;
 			if (i < text.Length) {
 				do {
-					OpenGLAPI.glCallList((uint)text[i]);
+					OpenGLAPI.glCallList(text[i]);
 					i++;
 				} while (i < text.Length);
 			}
@@ -339,24 +339,23 @@ namespace MiraTo.D3Viewer.Core
 		private void SetupFont()
 		{
 			this.DisposeFont();
-			this.SetupFont((sbyte)48);
-			for (sbyte b = 48; (int)b <= 57; b = (sbyte)((int)b + 1)) {
+			this.SetupFont(48);
+			for (sbyte b = 48; b <= 57; b = (sbyte)(b + 1)) {
 				this.SetupFont(b);
 			}
-			this.SetupFont((sbyte)43);
-			this.SetupFont((sbyte)45);
-			this.SetupFont((sbyte)46);
-			this.SetupFont((sbyte)120);
-			this.SetupFont((sbyte)121);
-			this.SetupFont((sbyte)122);
+			this.SetupFont(43);
+			this.SetupFont(45);
+			this.SetupFont(46);
+			this.SetupFont(120);
+			this.SetupFont(121);
+			this.SetupFont(122);
 			string calibrationUnit = this.m_data.ModelData.CalibrationUnit;
 			if (calibrationUnit != null) {
 				int length = calibrationUnit.Length;
 				int i = 0;
 				if (i < length) {
 					do {
-						char c = calibrationUnit[i];
-						this.SetupFont(c);
+						this.SetupFont(calibrationUnit[i]);
 						i++;
 					} while (i < length);
 				}
@@ -367,8 +366,7 @@ namespace MiraTo.D3Viewer.Core
 				int j = 0;
 				if (j < length2) {
 					do {
-						char c2 = gCalibrationUnit[j];
-						this.SetupFont(c2);
+						this.SetupFont(gCalibrationUnit[j]);
 						j++;
 					} while (j < length2);
 				}
@@ -381,8 +379,7 @@ namespace MiraTo.D3Viewer.Core
 				int i = 0;
 				if (0 < length) {
 					do {
-						char ch = str[i];
-						this.SetupFont(ch);
+						this.SetupFont(str[i]);
 						i++;
 					} while (i < length);
 				}
@@ -401,7 +398,7 @@ namespace MiraTo.D3Viewer.Core
 			{
 				ch
 			}));
-			uint code = (uint)(bytes[1] * 256 + (int)bytes[0]);
+			uint code = (uint)(bytes[1] * 256 + bytes[0]);
 			OpenGLAPI.wglUseFontBitmapsW(this.m_hDC, code, 1u, (uint)ch);
 			if (this.m_data.ApplicationData.Font != null) {
 				OpenGLAPI.SelectObject(this.m_hDC, hFont);
@@ -425,7 +422,7 @@ namespace MiraTo.D3Viewer.Core
 		}
 		private void DisposeFont()
 		{
-			for (sbyte b = 48; (int)b <= 57; b = (sbyte)((int)b + 1)) {
+			for (sbyte b = 48; b <= 57; b = (sbyte)(b + 1)) {
 				OpenGLAPI.glDeleteLists((uint)b, 1);
 			}
 			OpenGLAPI.glDeleteLists(43u, 1);
@@ -440,8 +437,7 @@ namespace MiraTo.D3Viewer.Core
 				int i = 0;
 				if (i < length) {
 					do {
-						char c = calibrationUnit[i];
-						this.DisposeFont(c);
+						this.DisposeFont(calibrationUnit[i]);
 						i++;
 					} while (i < length);
 				}
@@ -452,8 +448,7 @@ namespace MiraTo.D3Viewer.Core
 				int j = 0;
 				if (j < length2) {
 					do {
-						char c2 = gCalibrationUnit[j];
-						this.DisposeFont(c2);
+						this.DisposeFont(gCalibrationUnit[j]);
 						j++;
 					} while (j < length2);
 				}
@@ -466,8 +461,7 @@ namespace MiraTo.D3Viewer.Core
 				int i = 0;
 				if (0 < length) {
 					do {
-						char ch = str[i];
-						this.DisposeFont(ch);
+						this.DisposeFont(str[i]);
 						i++;
 					} while (i < length);
 				}
@@ -479,7 +473,7 @@ namespace MiraTo.D3Viewer.Core
 			{
 				ch
 			}));
-			OpenGLAPI.glDeleteLists((uint)(bytes[1] * 256 + (int)bytes[0]), 1);
+			OpenGLAPI.glDeleteLists((uint)(bytes[1] * 256 + bytes[0]), 1);
 		}
 		private void DisposeFont(sbyte ch)
 		{
