@@ -244,7 +244,7 @@ class DibMemoryManager
 		}
 		else
 		{
-			NativeMethods.GlobalFree((IntPtr)_allocation.Address);
+			NativeMethods.GlobalFree(_allocation.Address);
 			if (allocations.Contains(_allocation))
 			{
 				allocations.Remove(_allocation);

@@ -332,8 +332,8 @@ internal partial class Module1 {
         }
 
         internal static unsafe int SetDIBPalette(HDIB__* hDIB, tagRGBQUAD* rgbQuad) {
-            SetDIBPalette((tagBITMAPINFO*)GlobalLock((void*)hDIB), rgbQuad);
-            GlobalUnlock((void*)hDIB);
+            SetDIBPalette((tagBITMAPINFO*)GlobalLock(hDIB), rgbQuad);
+            GlobalUnlock(hDIB);
             return 1;
         }
         

@@ -376,7 +376,7 @@ namespace MiraTo.D3Viewer.Core
                 double clipZRatio;
                 if (clippingData.ClipZ)
                 {
-                    clipZRatio = ((double)(clippingData.MaxZ - clippingData.MinZ) / 65535.0);
+                    clipZRatio = ((clippingData.MaxZ - clippingData.MinZ) / 65535.0);
                 }
                 else
                 {
@@ -386,7 +386,7 @@ namespace MiraTo.D3Viewer.Core
                 maxSize = Math.Max(maxSize, (double)m_data.ModelData.YSizeNM);
                 maxSize = Math.Max(maxSize, (double)m_data.ModelData.ZSizeNM);
                 double ySizeRatio = (double)m_data.ModelData.YSizeNM / maxSize;
-                double zOffset = ((double)m_data.ModelData.ZSizeNM * (((double)height * 3.0517578125E-05) - 1.0)) / maxSize;
+                double zOffset = ((double)m_data.ModelData.ZSizeNM * ((height * 3.0517578125E-05) - 1.0)) / maxSize;
                 zOffset = (m_data.ApplicationData.D3RatioZ * clipZRatio) * zOffset;
                 double translateZ = Math.Abs(ModelView.TranslateMatrix[2, 3]) - zOffset;
                 translateZ = Math.Max(translateZ, 0.001);
@@ -417,7 +417,7 @@ namespace MiraTo.D3Viewer.Core
                 maxSize = Math.Max(maxSize, m_data.ModelData.YSizeNM);
                 maxSize = Math.Max(maxSize, m_data.ModelData.ZSizeNM);
                 double ySizeRatio = m_data.ModelData.YSizeNM / maxSize;
-                double zOffset = (m_data.ModelData.ZSizeNM * (((double)height * 3.0517578125E-05) - 1.0)) / maxSize;
+                double zOffset = (m_data.ModelData.ZSizeNM * ((height * 3.0517578125E-05) - 1.0)) / maxSize;
                 zOffset = (m_data.ApplicationData.D3RatioZ * clipZRatio) * zOffset;
                 double eyeDistance = ySizeRatio / ratio / Math.Tan(m_data.ApplicationData.PerspectiveAngle * 0.5) + zOffset;
                 eyeDistance = Math.Min(-TranslateMin, eyeDistance);

@@ -143,7 +143,7 @@ namespace MiraTo.D3Viewer.Core
                     try
                     {
                         p1 = (byte*)data.Scan0.ToPointer();
-                        p2 = (byte*)((byte*)d.m_pDibBits.ToPointer() + b.Width * (b.Height - 1) * 3);
+                        p2 = (byte*)d.m_pDibBits.ToPointer() + b.Width * (b.Height - 1) * 3;
                         int size = GetScanSize(b.Width);
                         for (y = 0; y < b.Height; y++)
                         {
@@ -154,8 +154,8 @@ namespace MiraTo.D3Viewer.Core
                                 *(p1 + i + 1) = *(p2 + i + 1);
                                 *(p1 + i + 2) = *(p2 + i);
                             }
-                            p2 = (byte*)((byte*)p2 - b.Width * 3);
-                            p1 = (byte*)((byte*)p1 + size);
+                            p2 = p2 - b.Width * 3;
+                            p1 = p1 + size;
                         }
                     }
                     finally
@@ -313,7 +313,7 @@ namespace MiraTo.D3Viewer.Core
                             int pY = m_iRGBPlane * x + offY;
                             int plane2 = d.m_iRGBPlane;
                             int offAll2 = plane2 * pY;
-                            int byte2 = palette[(int)*(p1 + pY)];
+                            int byte2 = palette[*(p1 + pY)];
                             for (int bytes = 0; bytes < plane2; bytes++)
                             {
                                 *(p7 + bytes + offAll2) = (sbyte)byte2;
@@ -694,7 +694,7 @@ namespace MiraTo.D3Viewer.Core
                     return *((byte*)lpDIBBits + A + p);
                 case ImageTypes.RGB16:
                 case ImageTypes.RGB24:
-                    return (int)*((byte*)lpDIBBits + A + p);
+                    return *((byte*)lpDIBBits + A + p);
                 case ImageTypes.Gray10:
                 case ImageTypes.Gray12:
                 case ImageTypes.Gray16:
@@ -702,11 +702,11 @@ namespace MiraTo.D3Viewer.Core
                 case ImageTypes.Index12:
                 case ImageTypes.Index16:
                     p = 0;
-                    return (int)*((ushort*)lpDIBBits + A + p);
+                    return *((ushort*)lpDIBBits + A + p);
                 case ImageTypes.RGB30:
                 case ImageTypes.RGB36:
                 case ImageTypes.RGB48:
-                    return (int)*((ushort*)lpDIBBits + A + p);
+                    return *((ushort*)lpDIBBits + A + p);
             }
             return 0;
         }

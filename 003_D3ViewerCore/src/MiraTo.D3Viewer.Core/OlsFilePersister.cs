@@ -163,7 +163,7 @@ namespace MiraTo.D3Viewer.Core
             for (int i = 0; i < strip; ++i)
             {
                 if (Module1.TIFFReadEncodedStrip(image,
-                    (uint)i, (void*)stripBuffer, size) < 0)
+                    (uint)i, stripBuffer, size) < 0)
                 {
                     Module1.GlobalUnlock(ptr);
                     Module1.GlobalFree(ptr);

@@ -72,11 +72,11 @@ namespace MiraTo.D3Viewer.Core.D2Model
                 int line = 0;
                 for(int i = 5; i > -1; i--)
                 {
-                    double value = ((double)i * maxValue / 5.0);
+                    double value = (i * maxValue / 5.0);
                     string s = value.ToString(D3ViewerConstants.ValueFormat);
                     SizeF sizeF = g.MeasureString(s, this.m_font);
                     Brush brush = new SolidBrush(this.m_data.ApplicationData.ScaleColor);
-                    g.DrawString(s, this.m_font, brush, (float)this.m_location.X, (float)((double)(this.m_location.Y + this.m_size.Height * line / 5) - (double)sizeF.Height * 0.5));
+                    g.DrawString(s, this.m_font, brush, (float)this.m_location.X, (float)((this.m_location.Y + this.m_size.Height * line / 5) - sizeF.Height * 0.5));
                     brush.Dispose();
                     textWidth = Math.Max(textWidth, (int)sizeF.Width);
                     line++;

@@ -248,10 +248,10 @@ namespace MiraTo.D3Viewer.Core.D3Model
                     try
                     {
                         Point3D point4 = this.m_openGL.ModelToD3(new Point3(this.m_data.ModelData.ImageWidth - 1, this.m_data.ModelData.ImageHeight - 1, 65535));
-                        Module1.glVertex3d((double)D3ViewerConstants.ModelXMin * 2.0, (double)D3ViewerConstants.ModelYMin * 2.0, point4.Z);
-                        Module1.glVertex3d((double)D3ViewerConstants.ModelXMax * 2.0, (double)D3ViewerConstants.ModelYMin * 2.0, point4.Z);
-                        Module1.glVertex3d((double)D3ViewerConstants.ModelXMax * 2.0, (double)D3ViewerConstants.ModelYMax * 2.0, point4.Z);
-                        Module1.glVertex3d((double)D3ViewerConstants.ModelXMin * 2.0, (double)D3ViewerConstants.ModelYMax * 2.0, point4.Z);
+                        Module1.glVertex3d(D3ViewerConstants.ModelXMin * 2.0, D3ViewerConstants.ModelYMin * 2.0, point4.Z);
+                        Module1.glVertex3d(D3ViewerConstants.ModelXMax * 2.0, D3ViewerConstants.ModelYMin * 2.0, point4.Z);
+                        Module1.glVertex3d(D3ViewerConstants.ModelXMax * 2.0, D3ViewerConstants.ModelYMax * 2.0, point4.Z);
+                        Module1.glVertex3d(D3ViewerConstants.ModelXMin * 2.0, D3ViewerConstants.ModelYMax * 2.0, point4.Z);
                     }
                     finally
                     {
