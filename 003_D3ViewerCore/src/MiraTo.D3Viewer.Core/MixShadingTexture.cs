@@ -76,26 +76,25 @@ namespace MiraTo.D3Viewer.Core
 
         private unsafe void MakeShadeDib(ModelView modelView)
         {
-            uint width4, height4;
-            uint row4, col4;
-            int width5, height5, width6;
+            uint texWidth, texHeight;
+            uint texRow, texCol;
+            int width, height, maxSide;
             int x, y, i, index, rowStart, rowsLeft, endOffset;
-            int brightRed, ysomo2;
+            int brightRed, diff;
             int diff0, diff1, diff2, prevDiff;
-            int topo2, brightMax, brightMin, brightRange;
+            int level, brightMax, brightMin, brightRange;
             uint ratio;
             int scanWidth, lineOffset;
-            double height1, height2;
+            double prevShade, shade;
             double rate1, rate2, total, msize, rateX, rateY, slope;
             double normalDot, viewDot, lightDot, reflect, diffuse, specular;
             double[] bright1;
             double[] bright2;
-            ushort[] topo1;
+            ushort[] topo;
             int[] col0, col1, col2;
             byte* dibColor;
             byte* p0, p1, p2;
             Color col;
-            IntPtr dibBits;
             Point3D lightVec = new Point3D(0.0, 0.0, 0.0);
             Point3D normal, reference;
 
@@ -106,57 +105,56 @@ namespace MiraTo.D3Viewer.Core
 
             brightMax = 0;
             brightMin = 0;
-            height1 = 0.0;
-            width4 = (uint)m_texture.DibTexture.Width;
-            height4 = (uint)m_texture.DibTexture.Height;
-            topo1 = new ushort[height4 * width4];
-            row4 = 0;
-            if (0 < height4)
+            prevShade = 0.0;
+            texWidth = (uint)m_texture.DibTexture.Width;
+            texHeight = (uint)m_texture.DibTexture.Height;
+            topo = new ushort[texHeight * texWidth];
+            texRow = 0;
+            if (0 < texHeight)
             {
-                rowStart = ((int)height4 - 1) * (int)width4;
+                rowStart = ((int)texHeight - 1) * (int)texWidth;
                 do
                 {
-                    col4 = 0;
-                    if (0 < width4)
+                    texCol = 0;
+                    if (0 < texWidth)
                     {
                         index = rowStart;
                         do
                         {
-                            x = (int)((uint)(m_data.ModelData.ImageWidth * (int)col4) / width4);
-                            y = (int)((uint)(m_data.ModelData.ImageHeight * (int)row4) / height4);
+                            x = (int)((uint)(m_data.ModelData.ImageWidth * (int)texCol) / texWidth);
+                            y = (int)((uint)(m_data.ModelData.ImageHeight * (int)texRow) / texHeight);
                             if (m_data.ApplicationData.D3DispMode != DisplayMethods.Brightness)
                             {
-                                topo1[index] = (ushort)(m_data.GetClippedHeight(x, y) / 256);
+                                topo[index] = (ushort)(m_data.GetClippedHeight(x, y) / 256);
                             }
                             else if (m_data.IsNotHeightExists())
                             {
-                                topo1[index] = (ushort)(m_data.GetClippedHeight(x, y) / 256);
+                                topo[index] = (ushort)(m_data.GetClippedHeight(x, y) / 256);
                             }
                             else
                             {
-                                byte rr = (byte)m_data.ModelData.DibBrightness.GetPixel(x, y, Dib.Plane.R);
-                                topo1[index] = rr;
+                                topo[index] = (byte)m_data.ModelData.DibBrightness.GetPixel(x, y, Dib.Plane.R);
                             }
-                            col4 = col4 + 1;
+                            texCol = texCol + 1;
                             index = index + 1;
-                        } while (col4 < width4);
+                        } while (texCol < texWidth);
                     }
-                    row4 = row4 + 1;
-                    rowStart = rowStart - (int)width4;
+                    texRow = texRow + 1;
+                    rowStart = rowStart - (int)texWidth;
                 }
-                while (row4 < height4);
+                while (texRow < texHeight);
             }
-            width5 = m_texture.DibTexture.Width;
-            height5 = m_texture.DibTexture.Height;
-            width6 = Math.Max(width5, height5);
-            bright2 = new double[width6];
-            endOffset = height5 * width5;
+            width = m_texture.DibTexture.Width;
+            height = m_texture.DibTexture.Height;
+            maxSide = Math.Max(width, height);
+            bright2 = new double[maxSide];
+            endOffset = height * width;
             bright1 = new double[endOffset];
-            col0 = new int[width6];
-            col1 = new int[width6];
-            col2 = new int[width6];
+            col0 = new int[maxSide];
+            col1 = new int[maxSide];
+            col2 = new int[maxSide];
             i = 0;
-            if (0 < width6)
+            if (0 < maxSide)
             {
                 do
                 {
@@ -165,43 +163,43 @@ namespace MiraTo.D3Viewer.Core
                     col2[i] = 0;
                     i = i + 1;
                 }
-                while (i < width6);
+                while (i < maxSide);
             }
             normalDot = (reference.Z * normal.Z) + ((reference.Y * normal.Y) + (reference.X * normal.X));
             diff0 = 0;
             diff1 = 0;
             diff2 = 0;
             i = 0;
-            if (0 < height5)
+            if (0 < height)
             {
-                rowsLeft = height5;
-                rowStart = (height5 - 1) * width5;
+                rowsLeft = height;
+                rowStart = (height - 1) * width;
                 do
                 {
                     x = 0;
-                    if (0 < width5)
+                    if (0 < width)
                     {
                         index = rowStart;
                         do
                         {
-                            brightRed = topo1[index];
-                            if (x < (width5 - 1))
+                            brightRed = topo[index];
+                            if (x < (width - 1))
                             {
-                                if (i < (height5 - 1))
+                                if (i < (height - 1))
                                 {
-                                    ysomo2 = topo1[(x + rowStart) + 1] - brightRed;
-                                    brightRed = topo1[(x + (rowsLeft - 2) * width5) + 1] - brightRed;
+                                    diff = topo[(x + rowStart) + 1] - brightRed;
+                                    brightRed = topo[(x + (rowsLeft - 2) * width) + 1] - brightRed;
                                 }
                                 else
                                 {
-                                    ysomo2 = topo1[(x + rowStart) + 1] - brightRed;
-                                    brightRed = topo1[x + endOffset + 1] - brightRed;
+                                    diff = topo[(x + rowStart) + 1] - brightRed;
+                                    brightRed = topo[x + endOffset + 1] - brightRed;
                                 }
-                                slope = brightRed - ysomo2;
-                                msize = 1.0 / Math.Sqrt((ysomo2 * ysomo2 * 0.5019607843137255 * 0.5019607843137255) + (slope * slope * 0.5019607843137255 * 0.5019607843137255) + 1.0);
-                                rateX = ysomo2 * msize * -0.5019607843137255;
+                                slope = brightRed - diff;
+                                msize = 1.0 / Math.Sqrt((diff * diff * 0.5019607843137255 * 0.5019607843137255) + (slope * slope * 0.5019607843137255 * 0.5019607843137255) + 1.0);
+                                rateX = diff * msize * -0.5019607843137255;
                                 rateY = msize * slope * -0.5019607843137255;
-                                ysomo2 = Math.Abs(brightRed) + Math.Abs(ysomo2);
+                                diff = Math.Abs(brightRed) + Math.Abs(diff);
                                 viewDot = (normal.Z * msize) + ((normal.X * rateX) + (normal.Y * rateY));
                                 lightDot = (reference.Z * msize) + ((reference.X * rateX) + (reference.Y * rateY));
                                 reflect = ((lightDot * 2.0) * viewDot) - normalDot;
@@ -220,7 +218,7 @@ namespace MiraTo.D3Viewer.Core
                                     specular = 0.0;
                                 }
                                 bright1[index] = (Math.Pow(reflect, 3.0) * specular) + (diffuse * lightDot) + 0.18;
-                                if (((i >= 3) && (x >= 3)) && (ysomo2 == 0))
+                                if (((i >= 3) && (x >= 3)) && (diff == 0))
                                 {
                                     if ((diff1 == 0) && (diff0 < 3))
                                     {
@@ -239,112 +237,111 @@ namespace MiraTo.D3Viewer.Core
                                     else if (((col2[x] == 0) && (col1[x] < 3)) && (prevDiff < 3))
                                     {
                                         bright1[endOffset + x] = bright1[index];
-                                        bright1[((rowsLeft + 1) * width5) + x] = bright1[index];
+                                        bright1[((rowsLeft + 1) * width) + x] = bright1[index];
                                     }
                                 }
                                 diff2 = diff1;
                                 diff1 = diff0;
-                                diff0 = ysomo2;
+                                diff0 = diff;
                                 col2[x] = col0[x];
                                 col0[x] = col1[x];
-                                col1[x] = ysomo2;
+                                col1[x] = diff;
                             }
-                            else if (x == (width5 - 1))
+                            else if (x == (width - 1))
                             {
                                 bright1[index] = bright1[(rowStart - 1) + x];
                             }
                             x = x + 1;
                             index = index + 1;
-                        } while (x < width5);
+                        } while (x < width);
                     }
                     i = i + 1;
-                    endOffset = endOffset - width5;
-                    rowStart = rowStart - width5;
+                    endOffset = endOffset - width;
+                    rowStart = rowStart - width;
                     rowsLeft = rowsLeft - 1;
                 }
-                while (i < height5);
+                while (i < height);
             }
             ratio = (uint)(m_data.ApplicationData.MixShadingData.Ratio * 100.0);
             rate2 = (100u - ratio) / 100.0;
             rate1 = ratio / 100.0;
             i = 0;
-            if (0 < height5)
+            if (0 < height)
             {
                 do
                 {
                     x = 0;
-                    if (0 < width5)
+                    if (0 < width)
                     {
-                        rowStart = (height5 - i - 1) * width5;
+                        rowStart = (height - i - 1) * width;
                         total = rate1 + rate2;
                         do
                         {
                             index = rowStart + x;
-                            topo2 = topo1[index];
-                            height2 = bright1[index];
+                            level = topo[index];
+                            shade = bright1[index];
                             if (i != 0)
                             {
                                 if (x != 0)
                                 {
-                                    height2 = (bright2[x] + (height2 + height1)) / 3.0;
+                                    shade = (bright2[x] + (shade + prevShade)) / 3.0;
                                 }
                                 else
                                 {
-                                    height2 = (bright2[0] + height2) * 0.5;
+                                    shade = (bright2[0] + shade) * 0.5;
                                 }
                             }
                             else if (x != 0)
                             {
-                                height2 = (height2 + height1) * 0.5;
+                                shade = (shade + prevShade) * 0.5;
                             }
-                            bright2[x] = height2;
-                            height1 = height2;
-                            topo2 = (int)(((int)(topo2 * rate2 / total) + (height2 * rate1 * 255.0)) / total);
-                            if (topo2 >= 0x100)
+                            bright2[x] = shade;
+                            prevShade = shade;
+                            level = (int)(((int)(level * rate2 / total) + (shade * rate1 * 255.0)) / total);
+                            if (level >= 0x100)
                             {
-                                topo2 = 0xff;
+                                level = 0xff;
                             }
-                            else if (topo2 < 0)
+                            else if (level < 0)
                             {
-                                topo2 = 0;
+                                level = 0;
                             }
                             if ((i == 0) && (x == 0))
                             {
-                                brightMax = topo2;
-                                brightMin = topo2;
+                                brightMax = level;
+                                brightMin = level;
                             }
                             else
                             {
-                                if (topo2 > brightMax)
+                                if (level > brightMax)
                                 {
-                                    brightMax = topo2;
+                                    brightMax = level;
                                 }
-                                if (topo2 < brightMin)
+                                if (level < brightMin)
                                 {
-                                    brightMin = topo2;
+                                    brightMin = level;
                                 }
                             }
                             x = x + 1;
-                        } while (x < width5);
+                        } while (x < width);
                     }
                     i = i + 1;
                 }
-                while (i < height5);
+                while (i < height);
             }
             brightRange = brightMax - brightMin;
-            dibBits = m_dib.DibBits;
-            dibColor = (byte*)dibBits.ToPointer();
+            dibColor = (byte*)m_dib.DibBits.ToPointer();
             scanWidth = Dib.GetScanSize(m_dib.Width);
             i = 0;
-            if (0 < height5)
+            if (0 < height)
             {
                 do
                 {
                     lineOffset = (m_dib.Height - i - 1) * scanWidth;
                     x = 0;
-                    if (0 < width5)
+                    if (0 < width)
                     {
-                        rowStart = (height5 - i - 1) * width5;
+                        rowStart = (height - i - 1) * width;
                         total = rate1 + rate2;
                         p0 = dibColor + lineOffset;
                         p1 = p0 + 1;
@@ -352,56 +349,56 @@ namespace MiraTo.D3Viewer.Core
                         do
                         {
                             index = rowStart + x;
-                            topo2 = topo1[index];
-                            height2 = bright1[index];
+                            level = topo[index];
+                            shade = bright1[index];
                             if (i != 0)
                             {
                                 if (x != 0)
                                 {
-                                    height2 = (bright2[x] + (height2 + height1)) / 3.0;
+                                    shade = (bright2[x] + (shade + prevShade)) / 3.0;
                                 }
                                 else
                                 {
-                                    height2 = (bright2[0] + height2) * 0.5;
+                                    shade = (bright2[0] + shade) * 0.5;
                                 }
                             }
                             else if (x != 0)
                             {
-                                height2 = (height2 + height1) * 0.5;
+                                shade = (shade + prevShade) * 0.5;
                             }
-                            bright2[x] = height2;
-                            height1 = height2;
-                            topo2 = (int)(((int)(topo2 * rate2 / total) + (height2 * rate1 * 255.0)) / total);
+                            bright2[x] = shade;
+                            prevShade = shade;
+                            level = (int)(((int)(level * rate2 / total) + (shade * rate1 * 255.0)) / total);
                             if (brightRange != 0)
                             {
-                                topo2 = (int)(((topo2 - brightMin) * 255.0) / brightRange);
+                                level = (int)(((level - brightMin) * 255.0) / brightRange);
                             }
-                            if (topo2 >= 0x100)
+                            if (level >= 0x100)
                             {
-                                topo2 = 0xff;
+                                level = 0xff;
                             }
-                            else if (topo2 < 0)
+                            else if (level < 0)
                             {
-                                topo2 = 0;
+                                level = 0;
                             }
                             if (i == 0)
                             {
-                                topo2 = 0;
+                                level = 0;
                             }
                             else if (x == 0)
                             {
-                                topo2 = 0;
+                                level = 0;
                             }
-                            col = m_data.GetColor(topo2 * 0x100);
+                            col = m_data.GetColor(level * 0x100);
                             p0[x * 3] = col.R;
                             p1[x * 3] = col.G;
                             p2[x * 3] = col.B;
                             x = x + 1;
-                        } while (x < width5);
+                        } while (x < width);
                     }
                     i = i + 1;
                 }
-                while (i < height5);
+                while (i < height);
             }
         }
     }
